@@ -1,0 +1,7 @@
+using FENLEVIA.Data;
+
+namespace FENLEVIA.UI
+{
+    [System.Serializable]
+    public class GoodsDictionary : SerializableDictionary<GoodsType,GoodsArea>{}
+}

@@ -1,0 +1,9 @@
+namespace FENLEVIA.UI
+{
+    public class TopTextData
+    {
+        public string showText;
+        public float fontSize;
+        public TopTextShowType showType;
+    }
+}

@@ -1,0 +1,8 @@
+namespace FENLEVIA.BoomThrow.UI
+{
+    public enum StoreCellType
+    {
+        AdRemove,
+        Gem
+    }
+}

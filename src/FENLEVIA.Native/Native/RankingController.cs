@@ -1,0 +1,6 @@
+namespace FENLEVIA.Native {
+    public enum RankingBoardType {
+        bestScore,
+        showAll
+    }
+}

@@ -1,0 +1,12 @@
+namespace FENLEVIA.Native {
+
+    public enum InterPlacement {
+        None,
+        DefaultInterstitial
+    }
+
+    public enum RewardPlacement {
+        GemReward,
+        ContinueReward
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace FENLEVIA.Base
+{
+    public interface ILoadContentPopup
+    {
+        IEnumerator WaitforContent();
+    }
+}

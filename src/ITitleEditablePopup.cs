@@ -1,0 +1,9 @@
+using UI.Popup;
+
+namespace FENLEVIA.Base
+{
+    public interface ITitleEditablePopup
+    {
+        void SetTitle(PopupType popupType);
+    }
+}

@@ -1,0 +1,9 @@
+namespace UI.Popup
+{
+    public enum ResultBannerType
+    {
+        GetNewBall,
+        MpFreeGem,
+        AdFreeGem
+    }
+}

@@ -1,0 +1,14 @@
+namespace UI.Popup
+{
+    public enum PopupType
+    {
+        SettingPopup,
+        BallGetPopup,
+        LoadingPoupup,
+        ContinuePopup,
+        ResultPopup,
+        TutorialPopup,
+        PausePopup,
+        StageAllClearPopup
+    }
+}

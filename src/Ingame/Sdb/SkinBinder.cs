@@ -1,0 +1,12 @@
+namespace FENLEVIA.Sdb
+{
+    public enum CharColorType
+    {
+        Blue,
+        Red,
+        Purple,
+        Green,
+        Yellow,
+        Orange
+    }
+}

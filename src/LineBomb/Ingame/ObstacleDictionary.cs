@@ -1,0 +1,5 @@
+namespace LineBomb.Ingame
+{
+	[System.Serializable]
+	public class ObstacleDictionary : SerializableDictionary<ObstacleType, ObstacleBase> { }
+}

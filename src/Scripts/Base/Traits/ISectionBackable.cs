@@ -1,0 +1,7 @@
+namespace FENLEVIA.Base
+{
+    public interface ISectionBackable
+    {
+        void OnPressedBack();
+    }
+}

@@ -1,0 +1,6 @@
+namespace LineBomb.Ingame {
+    public enum GameType {
+        Normal,
+        Stage
+    }
+}

@@ -1,0 +1,12 @@
+namespace LineBomb.Ingame {
+    public enum ItemType {
+        Fever,
+        Gem
+    }
+    
+    public enum ItemSpawnType {
+        Left,
+        Right,
+        Jump
+    }
+}

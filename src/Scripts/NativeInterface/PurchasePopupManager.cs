@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace MPGamePackage
+{
+    public enum MpAdType
+    {
+        banner,
+        interstitial,
+        bannericon
+    }
+}

@@ -1,0 +1,8 @@
+namespace FENLEVIA.UI
+{
+	public class ChallengeModel
+	{
+		public int challengeIdx;
+		public ChallengingState challengingState;
+	}
+}

@@ -1,0 +1,9 @@
+namespace FENLEVIA.Base
+{
+    public enum PopupShowType
+    {
+        None,
+        Common,
+        ScaleUp
+    }
+}
