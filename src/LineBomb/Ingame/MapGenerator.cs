@@ -1,8 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using LineBomb.Base;
-using MP.Data;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Libraries;
 using FENLEVIA.Sdb;
 using UnityEngine;
 

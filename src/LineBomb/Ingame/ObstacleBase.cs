@@ -3,7 +3,7 @@ using DG.Tweening;
 using LineBomb.Base;
 using LineBomb.Sound;
 using FENLEVIA.Effect;
-using MP.Libraries;
+using FENLEVIA.Libraries;
 using UnityEngine;
 
 namespace LineBomb.Ingame

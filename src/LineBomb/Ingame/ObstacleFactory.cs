@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using MP.Libraries;
+using FENLEVIA.Libraries;
 using UnityEngine;
 
 namespace LineBomb.Ingame

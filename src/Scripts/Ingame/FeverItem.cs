@@ -1,5 +1,5 @@
 using LineBomb.Ingame;
-using MP.Libraries;
+using FENLEVIA.Libraries;
 using LineBomb.Sound;
 using UnityEngine;
 
@@ -12,9 +12,9 @@ namespace LineBomb.Ingame
 			base.OnTriggerdItem();
 
 			ItemManager.Instance.PushItem(this);
-			MP.Libraries.Singleton<SoundManager>.Instance.PlayEffect(EffectSound.GetFeverItem);
+			FENLEVIA.Libraries.Singleton<SoundManager>.Instance.PlayEffect(EffectSound.GetFeverItem);
 
-			MP.Libraries.Singleton<IngameController>.Instance.OnStartFeverMode();
+			FENLEVIA.Libraries.Singleton<IngameController>.Instance.OnStartFeverMode();
 		}
 	}
 }

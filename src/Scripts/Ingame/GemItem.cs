@@ -1,6 +1,6 @@
 using FENLEVIA.Effect;
 using LineBomb.Ingame;
-using MP.Libraries;
+using FENLEVIA.Libraries;
 using LineBomb.Sound;
 using UnityEngine;
 
@@ -39,7 +39,7 @@ namespace LineBomb.Ingame
 			EffectManager.Instance.FireTextParticle(EffectType.TextEffect, _gemCount.ToString(), new Vector2(transform.position.x, transform.position.y + 0.1f));
 
 			ItemManager.Instance.PushItem(this);
-			MP.Libraries.Singleton<IngameController>.Instance.GetGems += _gemCount;
+			FENLEVIA.Libraries.Singleton<IngameController>.Instance.GetGems += _gemCount;
 		}
 	}
 }

@@ -1,10 +1,10 @@
 using DG.Tweening;
 using LineBomb.Base;
-using MP.Data;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Libraries;
 using LineBomb.Sound;
 using FENLEVIA.Effect;
-using MP.Extensions;
+using FENLEVIA.Extensions;
 using FENLEVIA.Native;
 using FENLEVIA.UI;
 using UI.Popup;
@@ -202,8 +202,8 @@ namespace LineBomb.Ingame
 
 		public void ResetGame()
 		{
-			MP.Data.GlobalValue.isCharDistanceReset = true;
-			MP.Data.GlobalValue.isClearStage = false;
+			FENLEVIA.Data.GlobalValue.isCharDistanceReset = true;
+			FENLEVIA.Data.GlobalValue.isClearStage = false;
 
 			CommonTopbar.Instance.HideAll(true);
 
@@ -356,7 +356,7 @@ namespace LineBomb.Ingame
 		{
 			_ingameSection.SetEnableIngameUi(false);
 
-			if(_isContinued && !MP.Data.GlobalValue.isContinueFree)
+			if(_isContinued && !FENLEVIA.Data.GlobalValue.isContinueFree)
 			{
 				OnGameEnded();
 				return;
@@ -444,7 +444,7 @@ namespace LineBomb.Ingame
 			{
 				_ingameSection.ShowTopText("NICE!", 12);
 
-				MP.Data.GlobalValue.ignoreMapGene = true;
+				FENLEVIA.Data.GlobalValue.ignoreMapGene = true;
 				_cameraTracking.IsPause = true;
 				CurrCharacter.BallSpeed = 15f;
 

@@ -33,8 +33,8 @@ namespace LineBomb.Ingame
 				return;
 			}
 
-			_itemParticles[0].localPosition = MP.Libraries.GameUtil.GetBoolRandom() ? new Vector2(0.5f, 0.5f) : new Vector2(-0.5f, 0.5f);
-			_itemParticles[1].localPosition = MP.Libraries.GameUtil.GetBoolRandom() ? new Vector2(0.3f, -0.4f) : new Vector2(-0.3f, -0.4f);
+			_itemParticles[0].localPosition = FENLEVIA.Libraries.GameUtil.GetBoolRandom() ? new Vector2(0.5f, 0.5f) : new Vector2(-0.5f, 0.5f);
+			_itemParticles[1].localPosition = FENLEVIA.Libraries.GameUtil.GetBoolRandom() ? new Vector2(0.3f, -0.4f) : new Vector2(-0.3f, -0.4f);
 
 			_itemParticles[0].localScale = new Vector2(0.65f, 0.65f);
 			_itemParticles[1].localScale = new Vector2(0.4f, 0.4f);

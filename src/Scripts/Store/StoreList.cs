@@ -180,7 +180,7 @@ namespace FENLEVIA.UI
 
             Singleton<GameDataManager>.Instance.userInfo.isRemovedAd = true;
 
-            Singleton<AdManager>.Instance.ShowBanner(isOnlyAdRemove: false);
+            Singleton<AdManager>.Instance.ShowBanner(isShow: false);
 
             Singleton<GameDataManager>.Instance.userInfo.SaveData("isRemovedAd");
 

@@ -3,7 +3,6 @@ using FENLEVIA.Data;
 using FENLEVIA.Libraries;
 using UnityEngine;
 using System.Collections.Generic;
-using Core.Game;
 using FENLEVIA;
 using UI.Popup;
 

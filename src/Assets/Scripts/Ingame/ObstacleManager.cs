@@ -1,21 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using MP.Data;
-using MP.Extensions;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Extensions;
+using FENLEVIA.Libraries;
 using FENLEVIA.Sdb;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
 namespace LineBomb.Ingame
 {
-	public enum ObstacleSpawnState
-	{
-		Title,
-		Ingame
-	}
-
 	public class ObstacleManager : Singleton<ObstacleManager>
 	{
 		[SerializeField] private ObstacleFactory _obstacleFactory;
@@ -329,7 +323,7 @@ namespace LineBomb.Ingame
 							Debug.Log("Can't Spawn, endDistancePos: " + endDistancePos + ", pointRandomInfos[randomPointIdx + 1].minMaxDistance.x: " + pointRandomInfos[randomPointIdx].minMaxDistance.x);
 							_isForceSpawnObstacleType = ObstacleType.None;
 							
-							if (GlobalValue.gameType == GameType.Challenge)
+							if (GlobalValue.gameType == GameType.Normal)
 							{
 								_currDifficultyObstacleList.Clear();
 							}
@@ -489,7 +483,7 @@ namespace LineBomb.Ingame
 			_lastPointLeftDistance = endDistancePos - currDistancePos;
 			map.LastPointLeftDistance = _lastPointLeftDistance;
 			
-			if (_currDifficultyObstacleList.Count == 0 && GlobalValue.gameType == GameType.Challenge)
+			if (_currDifficultyObstacleList.Count == 0 && GlobalValue.gameType == GameType.Normal)
 			{
 				Singleton<IngameController>.Instance.OnDifficultyChanged(false, currDistancePos);
 			}

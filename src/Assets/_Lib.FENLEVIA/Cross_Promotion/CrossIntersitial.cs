@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using FENLEVIA.UI;
+using FENLEVIA.Native;
 using DG.Tweening;
 namespace MPGamePackage
 {

@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using MP.Data;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Libraries;
 namespace FENLEVIA.Native
 {
     public class AdManager : Singleton<AdManager>

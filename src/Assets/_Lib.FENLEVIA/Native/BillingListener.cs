@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Purchasing;
 
-using MP.Data;
+using FENLEVIA.Data;
 namespace FENLEVIA.Native
 {
     public class BillingListener : MonoBehaviour

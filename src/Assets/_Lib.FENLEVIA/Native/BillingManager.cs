@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
-using MP.Libraries;
+using FENLEVIA.Libraries;
 
 using UI.Popup;
 namespace FENLEVIA.Native

@@ -4,7 +4,6 @@ using LineBomb.Ingame;
 using FENLEVIA.Extensions;
 using Sirenix.OdinInspector;
 using UI.Popup;
-using UI.Scene;
 using UnityEngine;
 
 namespace FENLEVIA.Sdb

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using frame8.Logic.Misc.Other.Extensions;
 using LineBomb.Ingame;
 using FENLEVIA.Base;
 using FENLEVIA.BoomThrow.UI;

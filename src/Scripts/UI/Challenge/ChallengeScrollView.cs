@@ -1,6 +1,7 @@
 using frame8.ScrollRectItemsAdapter.Util.GridView;
 using LineBomb.Ingame;
 using FENLEVIA.Data;
+using FENLEVIA.Libraries;
 using FENLEVIA.Native;
 using FENLEVIA.Sdb;
 using UnityEngine;

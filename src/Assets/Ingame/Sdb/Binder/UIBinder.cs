@@ -4,6 +4,7 @@ using FENLEVIA.Sdb;
 namespace FENLEVIA.UI
 {
     public enum GoodsType {
+        None,
         Gems
     }
 

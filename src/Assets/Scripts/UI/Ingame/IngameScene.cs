@@ -1,7 +1,7 @@
 using LineBomb.Ingame;
 using FENLEVIA.Base;
-using MP.Data;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Libraries;
 using FENLEVIA.Native;
 using System.Collections;
 using UI.Popup;

@@ -1,12 +1,11 @@
 using DG.Tweening;
 using LineBomb.Ingame;
 using FENLEVIA.Base;
-using MP.Extensions;
+using FENLEVIA.Extensions;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MP.Libraries.Util;
 
 namespace UI.Popup
 {
@@ -33,7 +32,7 @@ namespace UI.Popup
             _switchFadeImage.enabled = false;
             _jumpFadeImage.enabled = false;
 
-            if (MP.Libraries.Singleton<MP.Data.GameDataManager>.Instance.userInfo.isPlayedTutorial)
+            if (FENLEVIA.Libraries.Singleton<FENLEVIA.Data.GameDataManager>.Instance.userInfo.isPlayedTutorial)
                 StopAllTutoTweenAnimation();
         }
 
@@ -59,9 +58,9 @@ namespace UI.Popup
 
             _jumpRootObj.SetActiveCanvasGroup(true, 0.2f);
 
-            MP.Libraries.Singleton<IngameController>.Instance.availableTutoAction = CharacterAction.Jump;
-            MP.Libraries.Singleton<IngameController>.Instance.tutoCurrCount = 0;
-            while(MP.Libraries.Singleton<IngameController>.Instance.tutoCurrCount < JumpCount)
+            FENLEVIA.Libraries.Singleton<IngameController>.Instance.availableTutoAction = CharacterAction.Jump;
+            FENLEVIA.Libraries.Singleton<IngameController>.Instance.tutoCurrCount = 0;
+            while(FENLEVIA.Libraries.Singleton<IngameController>.Instance.tutoCurrCount < JumpCount)
                 yield return null;
 
             yield return new WaitForSeconds(1f);
@@ -78,9 +77,9 @@ namespace UI.Popup
 
             _switchRootObj.SetActiveCanvasGroup(true, 0.2f);
 
-            MP.Libraries.Singleton<IngameController>.Instance.availableTutoAction = CharacterAction.Switch;
-            MP.Libraries.Singleton<IngameController>.Instance.tutoCurrCount = 0;
-            while(MP.Libraries.Singleton<IngameController>.Instance.tutoCurrCount < SwitchCount)
+            FENLEVIA.Libraries.Singleton<IngameController>.Instance.availableTutoAction = CharacterAction.Switch;
+            FENLEVIA.Libraries.Singleton<IngameController>.Instance.tutoCurrCount = 0;
+            while(FENLEVIA.Libraries.Singleton<IngameController>.Instance.tutoCurrCount < SwitchCount)
                 yield return null;
 
             yield return new WaitForSeconds(1f);
@@ -103,10 +102,10 @@ namespace UI.Popup
         {
             StopAllTutoTweenAnimation();
 
-            MP.Libraries.Singleton<PopupManager>.Instance.PopHidePopup();
+            FENLEVIA.Libraries.Singleton<PopupManager>.Instance.PopHidePopup();
 
             // 강제로 튜토리얼 종료
-            MP.Libraries.Singleton<IngameController>.Instance.OnEndedTutorial();
+            FENLEVIA.Libraries.Singleton<IngameController>.Instance.OnEndedTutorial();
         }
 
         private void StopAllTutoTweenAnimation()

@@ -2,7 +2,6 @@ using System.Collections;
 using DG.Tweening;
 using LineBomb.Ingame;
 using LineBomb.Sound;
-using FENLEVIA.BoomThrow.Native;
 using FENLEVIA.Base;
 using FENLEVIA.Data;
 using FENLEVIA.Libraries;

@@ -1,8 +1,8 @@
 #region namespaces
 
-using MP.Data;
-using MP.Extensions;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Extensions;
+using FENLEVIA.Libraries;
 using FENLEVIA.Sdb;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using MP.Libraries;
+using FENLEVIA.Libraries;
 using UnityEngine;
 
 namespace LineBomb.Ingame

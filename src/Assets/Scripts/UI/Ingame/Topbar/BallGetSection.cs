@@ -1,9 +1,8 @@
 using LineBomb.Sound;
 using FENLEVIA.Base;
-using MP.Data;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Libraries;
 using FENLEVIA.Sdb;
-using FENLEVIA.Sdb.Table;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +11,7 @@ using UnityEngine;
 
 namespace FENLEVIA.UI
 {
-    public class BallGetSection : AnimatorSection
+    public class BallGetSection : AnimatorSection, ISectionBackable
     {
         private CommonSetting _commonSetting;
 

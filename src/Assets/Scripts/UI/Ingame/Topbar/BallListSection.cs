@@ -1,9 +1,8 @@
 using FENLEVIA.Base;
-using MP.Data;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Libraries;
 using FENLEVIA.Native;
 using FENLEVIA.Sdb;
-using FENLEVIA.Sdb.Table;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,19 +1,12 @@
 using frame8.ScrollRectItemsAdapter.Util.GridView;
-using MP.Data;
-using MP.Libraries;
+using FENLEVIA.Data;
+using FENLEVIA.Libraries;
 using FENLEVIA.Sdb;
-using FENLEVIA.Sdb.Table;
 using System;
 using UnityEngine;
 
 namespace FENLEVIA.UI
 {
-    public enum BallSkinButtonType
-    {
-        RandomSkin,
-        Skin
-    }
-
     public class BallScrollView : GridAdapter<GridParams, BallSkinViewsHolder>
     {
         [SerializeField] private RectTransform contentTrs;

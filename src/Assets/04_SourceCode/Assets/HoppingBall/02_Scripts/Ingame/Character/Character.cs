@@ -3,9 +3,9 @@ using DG.Tweening;
 using LineBomb.Base;
 using LineBomb.Ingame;
 using LineBomb.Sound;
-using MP.Data;
+using FENLEVIA.Data;
 using FENLEVIA.Effect;
-using MP.Libraries;
+using FENLEVIA.Libraries;
 using FENLEVIA.Sdb;
 using UnityEngine;
 using Vector2 = UnityEngine.Vector2;
@@ -293,7 +293,7 @@ public class Character : MPObject
             .SetLoops(2, LoopType.Yoyo)
             .SetEase(Ease.Linear).WaitForCompletion();
 
-        IngameController.Instance.OnEndFeverMode(isSafe: true);
+        IngameController.Instance.OnEndFeverMode(blowObstacles: true);
     }
 
     private void ResetFeverValues()
@@ -335,7 +335,7 @@ public class Character : MPObject
                 {
                     _realIngameMetor++;
 
-                    if (GlobalValue.gameType == GameType.NonStop)
+                    if (GlobalValue.gameType == GameType.Normal)
                         IngameController.Instance.Score += 1;
 
                     IngameController.Instance.MeterForGem++;

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace FENLEVIA.Libraries
+{
+    public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+    {
+        private static T instance;
+
+        static Singleton()
+        {
+            Engine.Resetters.Add(() => instance = null);
+        }
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                    instance = FindObjectOfType<T>();
+                return instance;
+            }
+        }
+    }
+}

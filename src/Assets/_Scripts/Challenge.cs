@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Challenge : ScriptableObject
+{
+    public ChallengeData[] dataArray;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StageOrder : ScriptableObject
+{
+    public StageOrderData[] dataArray;
+}

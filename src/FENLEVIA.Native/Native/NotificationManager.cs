@@ -1,0 +1,12 @@
+using FENLEVIA.Libraries;
+
+namespace FENLEVIA.Native
+{
+    public class NotificationManager : Singleton<NotificationManager>
+    {
+        public void TestRateApp()
+        {
+            StoreReview.RequestReview();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace FENLEVIA.Sdb
+{
+    public enum CharSkinKeys
+    {
+        ParticleColor,
+        TrailColor
+    }
+}

@@ -1,0 +1,138 @@
+// Stand-in for the IronSource ads SDK: ads load, show and close at once; rewarded videos reward; nothing is capped.
+using System;
+using UnityEngine;
+
+public class IronSource
+{
+    public static IronSource Agent { get; } = new IronSource();
+
+    private bool initialized, interstitialReady, bannerLoaded, bannerShown, paused, adaptersDebug, trackNetwork;
+
+    static IronSource()
+    {
+        Engine.Resetters.Add(() =>
+        {
+            var a = Agent;
+            a.initialized = a.interstitialReady = a.bannerLoaded = a.bannerShown = a.paused = a.adaptersDebug = a.trackNetwork = false;
+        });
+    }
+
+    public void init(string appKey, string[] adUnits)
+    {
+        initialized = true;
+        IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(true);
+    }
+
+    public void validateIntegration() => Debug.Log("[Ads] integration valid");
+    public void setAdaptersDebug(bool enabled) => adaptersDebug = enabled;
+    public void shouldTrackNetworkState(bool track) => trackNetwork = track;
+    public void onApplicationPause(bool pause) => paused = pause;
+
+    public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
+    {
+        bannerLoaded = initialized;
+        if (bannerLoaded)
+        {
+            IronSourceEvents.onBannerAdLoadedEvent?.Invoke();
+        }
+    }
+
+    public void displayBanner() => SetBanner(bannerLoaded);
+    public void hideBanner() => SetBanner(false);
+
+    private void SetBanner(bool show)
+    {
+        if (show != bannerShown)
+        {
+            Debug.Log(show ? "[Ads] banner shown" : "[Ads] banner hidden");
+        }
+        bannerShown = show;
+    }
+
+    public void loadInterstitial() => interstitialReady = initialized;
+    public bool isInterstitialReady() => interstitialReady;
+    public bool isInterstitialPlacementCapped(string placementName) => false;
+
+    public void showInterstitial(string placementName)
+    {
+        if (!interstitialReady)
+        {
+            return;
+        }
+        interstitialReady = false;
+        Debug.Log("[Ads] interstitial " + placementName);
+        IronSourceEvents.onInterstitialAdClosedEvent?.Invoke();
+    }
+
+    public bool isRewardedVideoAvailable() => initialized;
+    public bool isRewardedVideoPlacementCapped(string placementName) => false;
+
+    public void showRewardedVideo(string placementName)
+    {
+        if (!initialized)
+        {
+            return;
+        }
+        Debug.Log("[Ads] rewarded video " + placementName);
+        IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement(placementName, "Reward", 1));
+        IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke();
+    }
+}
+
+public static class IronSourceEvents
+{
+    public static Action onInterstitialAdClosedEvent;
+    public static Action onRewardedVideoAdClosedEvent;
+    public static Action<bool> onRewardedVideoAvailabilityChangedEvent;
+    public static Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
+    public static Action onBannerAdLoadedEvent;
+
+    static IronSourceEvents()
+    {
+        Engine.Resetters.Add(() =>
+        {
+            onInterstitialAdClosedEvent = onRewardedVideoAdClosedEvent = onBannerAdLoadedEvent = null;
+            onRewardedVideoAvailabilityChangedEvent = null;
+            onRewardedVideoAdRewardedEvent = null;
+        });
+    }
+}
+
+public static class IronSourceAdUnits
+{
+    public static string REWARDED_VIDEO = "rewardedvideo";
+    public static string INTERSTITIAL = "interstitial";
+    public static string BANNER = "banner";
+}
+
+public class IronSourceBannerSize
+{
+    public static IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
+
+    public string Description { get; }
+
+    public IronSourceBannerSize(string description) => Description = description;
+}
+
+public enum IronSourceBannerPosition
+{
+    TOP = 1,
+    BOTTOM = 2
+}
+
+public class IronSourcePlacement
+{
+    private readonly string placementName, rewardName;
+    private readonly int rewardAmount;
+
+    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
+    {
+        this.placementName = placementName;
+        this.rewardName = rewardName;
+        this.rewardAmount = rewardAmount;
+    }
+
+    public string getPlacementName() => placementName;
+
+    public override string ToString() => placementName + " : " + rewardName + " : " + rewardAmount;
+}

@@ -1,0 +1,68 @@
+// Stand-in for UnityEngine.Events (UnityAction, UnityEvent) and UnityEngine.EventSystems (pointer data, clicks).
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        private readonly List<UnityAction> _calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) => _calls.Add(call);
+        public void RemoveListener(UnityAction call) => _calls.Remove(call);
+        public void RemoveAllListeners() => _calls.Clear();
+        public void Invoke()
+        {
+            foreach (var c in _calls.ToArray()) c();
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        private readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => _calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
+        public void RemoveAllListeners() => _calls.Clear();
+        public void Invoke(T0 arg0)
+        {
+            foreach (var c in _calls.ToArray()) c(arg0);
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class PointerEventData
+    {
+    }
+
+    // Click entry point for the host and tests: a click reaches an active, enabled, interactable
+    // Button/Toggle only when every CanvasGroup above it is interactable and blocks raycasts.
+    public static class EventSystem
+    {
+        public static bool Click(GameObject target)
+        {
+            if (target == null || !target.activeInHierarchy) return false;
+            Selectable s = target.GetComponent<Button>();
+            if (s == null) s = target.GetComponent<Toggle>();
+            if (s == null || !s.enabled || !s.interactable || !GroupsAllow(target.transform)) return false;
+            if (s is Button b) b.onClick.Invoke();
+            else ((Toggle)s).isOn = !((Toggle)s).isOn;
+            return true;
+        }
+
+        private static bool GroupsAllow(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                var g = t.GetComponent<CanvasGroup>();
+                if (g == null || !g.enabled) continue;
+                if (!g.interactable || !g.blocksRaycasts) return false;
+                if (g.ignoreParentGroups) break;
+            }
+            return true;
+        }
+    }
+}
