@@ -10,6 +10,7 @@ using UI.Popup;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using FENLEVIA;
 
 public static class Program
 {

@@ -6,21 +6,28 @@ public class IronSource
 {
     public static IronSource Agent { get; } = new IronSource();
 
-    private bool initialized, interstitialReady, bannerLoaded, bannerShown, paused, adaptersDebug, trackNetwork;
+    private bool availabilityPending, initialized, interstitialReady, bannerLoaded, bannerShown, paused, adaptersDebug, trackNetwork;
 
     static IronSource()
     {
+        // 보상형 광고는 init 다음 프레임에 로드된다
+        Engine.Tickers.Add((dt, udt) =>
+        {
+            if (!Agent.availabilityPending) return;
+            Agent.availabilityPending = false;
+            IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(true);
+        });
         Engine.Resetters.Add(() =>
         {
             var a = Agent;
-            a.initialized = a.interstitialReady = a.bannerLoaded = a.bannerShown = a.paused = a.adaptersDebug = a.trackNetwork = false;
+            a.availabilityPending = a.initialized = a.interstitialReady = a.bannerLoaded = a.bannerShown = a.paused = a.adaptersDebug = a.trackNetwork = false;
         });
     }
 
     public void init(string appKey, string[] adUnits)
     {
         initialized = true;
-        IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(true);
+        availabilityPending = true;
     }
 
     public void validateIntegration() => Debug.Log("[Ads] integration valid");

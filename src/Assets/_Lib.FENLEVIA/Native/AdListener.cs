@@ -3,12 +3,10 @@ using FENLEVIA.Data;
 using FENLEVIA.Libraries;
 using FENLEVIA.Sdb;
 using FENLEVIA.UI;
-using LineBomb.Ingame;
-using UI.Popup;
 
 namespace FENLEVIA.Native
 {
-    // 보상형 광고 보상은 모두 여기서 지급합니다.
+    // 젬 보상 지급 (이어하기 보상은 ContinuePopup 의 성공 콜백)
     public class AdListener
     {
         public Action<bool> OnChangedRewardAvailablity;
@@ -22,10 +20,6 @@ namespace FENLEVIA.Native
                     userInfo.gems += SdbInstance<CommonSetting>.Get().adReward;
                     userInfo.SaveData("gems");
                     Singleton<CommonTopbar>.Instance.ChangeGoodsValue(GoodsType.Gems, userInfo.gems, GoodsChangeType.CountUp, 0.4f);
-                    break;
-                case RewardPlacement.ContinueReward:
-                    Singleton<PopupManager>.Instance.PopHidePopup();
-                    Singleton<IngameController>.Instance.OnReviveCharacter();
                     break;
             }
         }

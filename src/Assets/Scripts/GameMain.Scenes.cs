@@ -1,0 +1,9 @@
+namespace FENLEVIA
+{
+    public partial class GameMain
+    {
+        private void BuildScenes()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace FENLEVIA
+{
+    public partial class GameMain
+    {
+        private void BuildManagers()
+        {
+        }
+        private void BuildWorld()
+        {
+        }
+    }
+}
