@@ -83,7 +83,7 @@ public static class Program
         for (var t = c.transform; t != null; t = t.parent)
         {
             var group = t.GetComponent<CanvasGroup>();
-            if (group != null && group.alpha <= 0f) return false;
+            if (group != null && group.alpha <= 0f || t.localScale.x == 0f || t.localScale.y == 0f) return false;
         }
         return true;
     }

@@ -48,6 +48,8 @@ namespace UnityEngine.EventSystems
             Selectable s = target.GetComponent<Button>();
             if (s == null) s = target.GetComponent<Toggle>();
             if (s == null || !s.enabled || !s.interactable || !GroupsAllow(target.transform)) return false;
+            var scale = target.transform.lossyScale; // 크기가 0 인 버튼은 레이캐스트에 걸리지 않는다
+            if (scale.x == 0f || scale.y == 0f) return false;
             if (s is Button b) b.onClick.Invoke();
             else ((Toggle)s).isOn = !((Toggle)s).isOn;
             return true;

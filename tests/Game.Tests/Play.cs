@@ -1,0 +1,70 @@
+// Test helper: starts the game the way host/ does and plays it with frames, clicks and keys.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FENLEVIA;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    internal static class Play
+    {
+        private static string _data;
+
+        // A new player (empty save folder), or a restart of the last one.
+        public static void Start(bool restart = false, RuntimePlatform platform = RuntimePlatform.Android)
+        {
+            Engine.Reset();
+            // BillingManager keeps the store controller in statics that a process restart would drop
+            foreach (var name in new[] { "storeController", "extensionProvider" })
+                typeof(FENLEVIA.Native.BillingManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            if (!restart)
+            {
+                _data = Path.Combine(Path.GetTempPath(), "linebomb-test-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(_data);
+            }
+            Debug.WriteToConsole = false;
+            Application.platform = platform;
+            Application.persistentDataPath = _data;
+            UnityEngine.Random.InitState(1);
+            new GameObject("GameMain").AddComponent<GameMain>();
+            Wait(1.5f);
+        }
+
+        public static void Wait(float seconds)
+        {
+            for (var t = 0f; t < seconds - 0.0001f; t += 1f / 60f) Engine.Step(1f / 60f);
+        }
+
+        public static bool Click(string name)
+        {
+            var done = Engine.AllObjects.Where(o => o.activeInHierarchy && string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase))
+                .Any(EventSystem.Click);
+            Wait(0.1f);
+            return done;
+        }
+
+        public static void Key(KeyCode key)
+        {
+            Engine.PressKey(key);
+            Wait(0.1f);
+        }
+
+        public static T Find<T>(string name = null) where T : Component
+        {
+            return Engine.AllObjects.Where(o => name == null || o.name == name).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+        }
+
+        public static string TextOf(string name)
+        {
+            var go = Engine.AllObjects.First(o => o.name == name);
+            return go.GetComponent<Text>()?.text ?? go.GetComponent<TMPro.TMP_Text>().text;
+        }
+    }
+}
