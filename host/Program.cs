@@ -37,13 +37,13 @@ public static class Program
             switch (words[0])
             {
                 case "wait": Run(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f); break;
-                case "click": Say(Click(string.Join(" ", words.Skip(1))) ? null : "no clickable button: " + string.Join(" ", words.Skip(1))); Run(0.1f); break;
+                case "click": Say(Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1) ? null : "no clickable button: " + words[1]); Run(0.1f); break;
                 case "key": Engine.PressKey(Enum.Parse<KeyCode>(words[1], true)); Run(0.1f); break;
                 case "toggle": Say(SetToggle(words[1], words.Length > 2 && words[2] == "on") ? null : "no toggle: " + words[1]); Run(0.1f); break;
                 case "pause": Engine.ApplicationPause(words.Length > 1 && words[1] == "on"); Run(0.1f); break;
                 case "look": Console.WriteLine(Look()); break;
                 case "quit": return 0;
-                default: Say("commands: wait <s>, click <button>, key <KeyCode>, toggle <name> on|off, pause on|off, look, quit"); break;
+                default: Say("commands: wait <s>, click <button> [n], key <KeyCode>, toggle <name> on|off, pause on|off, look, quit"); break;
             }
         }
         return 0;
@@ -64,9 +64,11 @@ public static class Program
         return Engine.AllObjects.Where(o => o.activeInHierarchy && string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)).ToArray();
     }
 
-    private static bool Click(string name)
+    // 같은 이름의 셀 버튼은 n 번째 (1부터)
+    private static bool Click(string name, int n)
     {
-        return Named(name).Any(go => go.GetComponent<Button>() != null && EventSystem.Click(go));
+        var go = Named(name).Where(o => o.GetComponent<Button>() != null && Visible(o.transform)).Skip(n - 1).FirstOrDefault();
+        return go != null && EventSystem.Click(go);
     }
 
     private static bool SetToggle(string name, bool on)

@@ -42,12 +42,21 @@ namespace Game.Tests
             for (var t = 0f; t < seconds - 0.0001f; t += 1f / 60f) Engine.Step(1f / 60f);
         }
 
-        public static bool Click(string name)
+        // the n-th active button of that name (cells share names)
+        public static bool Click(string name, int n = 1)
         {
-            var done = Engine.AllObjects.Where(o => o.activeInHierarchy && string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase))
-                .Any(EventSystem.Click);
+            var go = Engine.AllObjects.Where(o => o.activeInHierarchy && o.name == name && (o.GetComponent<Button>() != null || o.GetComponent<Toggle>() != null) && Shown(o.transform))
+                .Skip(n - 1).FirstOrDefault();
+            var done = go != null && EventSystem.Click(go);
             Wait(0.1f);
             return done;
+        }
+
+        private static bool Shown(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>()?.alpha <= 0f || t.localScale.x == 0f) return false;
+            return true;
         }
 
         public static void Key(KeyCode key)
