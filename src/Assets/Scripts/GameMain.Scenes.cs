@@ -175,6 +175,7 @@ namespace FENLEVIA
             Set(storeCell, "_cellProductName", MakeText("ProductName", storeCell.transform));
             Set(storeCell, "_cellPriceText", MakeText("Price", storeCell.transform));
             Set(storeCell, "_coinIconSprite", new[] { LoadSprite("Sprites/Gem") });
+            Set(storeCell, "_removeIconSprite", LoadSprite("Sprites/RemoveAd"));
             MakeButton("Buy", storeCell.transform, storeCell.OnPressedBuyButton);
             Set(storeList, "_storeCellPrefab", storeCell);
             Set(storeList, "_eachSizeY", 200f);
