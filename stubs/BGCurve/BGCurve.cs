@@ -17,7 +17,6 @@ namespace BansheeGz.BGSpline.Curve
         private List<BGCurvePoint> points = new List<BGCurvePoint>();
 
         public BGCurvePointI[] Points => points.ToArray();
-        public int PointsCount => points.Count;
 
         public void AddPoint(BGCurvePoint point) => points.Add(point);
         public void Delete(BGCurvePoint point) => points.Remove(point);

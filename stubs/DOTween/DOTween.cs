@@ -10,10 +10,10 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InBack, OutBack, InOutBack, InBounce, OutBounce }
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum Ease { Linear, OutQuad, InOutQuad, OutBack, InOutBack, OutBounce }
+    public enum LoopType { Restart, Yoyo }
     public enum PathType { Linear, CatmullRom }
-    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+    public enum PathMode { Full3D, Sidescroller2D }
 
     public class Tween
     {
@@ -22,7 +22,7 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal int loops = 1;
         internal LoopType loopType;
-        internal bool relative, independent, autoKill = true, started, active = true, playing = true, complete;
+        internal bool relative, autoKill = true, started, active = true, playing = true, complete;
         internal TweenCallback onComplete, onUpdate;
         internal Action begin;
         internal Action<float> apply;
@@ -57,7 +57,7 @@ namespace DG.Tweening
             int k = done ? Math.Max(loops, 1) - 1 : (int)(time / duration);
             float t = done ? 1f : time / duration - k;
             if (loopType == LoopType.Yoyo && k % 2 == 1) t = 1f - t;
-            apply(Evaluate(t) + (loopType == LoopType.Incremental ? k : 0));
+            apply(Evaluate(t));
             onUpdate?.Invoke();
             if (!done) return;
             complete = true;
@@ -80,15 +80,8 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1f - MathF.Cos(t * MathF.PI / 2f);
-                case Ease.OutSine: return MathF.Sin(t * MathF.PI / 2f);
-                case Ease.InOutSine: return -0.5f * (MathF.Cos(MathF.PI * t) - 1f);
-                case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return -t * (t - 2f);
                 case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return (t - 1f) * (t - 1f) * (t - 1f) + 1f;
-                case Ease.InBack: return t * t * ((s + 1f) * t - s);
                 case Ease.OutBack: return (t - 1f) * (t - 1f) * ((s + 1f) * (t - 1f) + s) + 1f;
                 case Ease.InOutBack:
                     s *= 1.525f;
@@ -96,7 +89,6 @@ namespace DG.Tweening
                     if (t < 1f) return 0.5f * t * t * ((s + 1f) * t - s);
                     t -= 2f;
                     return 0.5f * (t * t * ((s + 1f) * t + s) + 2f);
-                case Ease.InBounce: return 1f - Bounce(1f - t);
                 default: return Bounce(t);
             }
         }
@@ -131,7 +123,7 @@ namespace DG.Tweening
             {
                 foreach (var t in Tweens.ToArray())
                 {
-                    if (t.active) t.Step(t.independent ? unscaledDt : dt);
+                    if (t.active) t.Step(dt);
                 }
                 Tweens.RemoveAll(t => !t.active);
             });
@@ -142,7 +134,7 @@ namespace DG.Tweening
             });
         }
 
-        // A tween whose start value is read on its first update; `apply` gets the eased position (0..1, +loop for Incremental).
+        // A tween whose start value is read on its first update; `apply` gets the eased position (0..1).
         internal static Tweener Add(object target, float duration, Action begin, Action<float> apply)
         {
             var tw = new Tweener { target = target, duration = duration, begin = begin, apply = apply };
@@ -236,12 +228,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            t.independent = isIndependentUpdate;
-            return t;
-        }
-
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
         {
             t.autoKill = autoKillOnCompletion;
@@ -276,11 +262,8 @@ namespace DG.Tweening
         }
 
         public static void Play(this Tween t) => t.playing = t.active && !t.complete;
-        public static void Pause(this Tween t) => t.playing = false;
         public static void Restart(this Tween t) => t.Reset(true);
         public static void Rewind(this Tween t) => t.Reset(false);
-        public static bool IsActive(this Tween t) => t.active;
-        public static bool IsPlaying(this Tween t) => t.active && t.playing;
         public static CustomYieldInstruction WaitForCompletion(this Tween t) => new TweenWait(t);
     }
 
@@ -294,9 +277,6 @@ namespace DG.Tweening
 
         public static Tweener DOMove(this Transform t, Vector3 endValue, float duration)
             => DOTween.Vector(t, () => t.position, v => t.position = v, endValue, duration);
-
-        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration)
-            => DOTween.Vector(t, () => t.localPosition, v => t.localPosition = v, endValue, duration);
 
         public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration)
             => DOTween.Float(t, () => t.localPosition.x, x => t.localPosition = new Vector3(x, t.localPosition.y, t.localPosition.z), endValue, duration);

@@ -34,7 +34,6 @@ namespace UnityEngine
         internal string name;
         public float length { get; internal set; }
         public float normalizedTime { get; internal set; }
-        public bool IsName(string name) => this.name == name;
     }
 
     public class Animator : Behaviour

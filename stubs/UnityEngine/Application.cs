@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public enum LogType
     {
-        Error, Assert, Warning, Log, Exception
+        Error, Log
     }
 
     public static class Application
@@ -42,7 +42,6 @@ namespace UnityEngine
         public static bool WriteToConsole = true;
 
         public static void Log(object message) => Write(message, LogType.Log, "");
-        public static void LogWarning(object message) => Write(message, LogType.Warning, "Warning: ");
         public static void LogError(object message) => Write(message, LogType.Error, "Error: ");
 
         static void Write(object message, LogType type, string prefix)

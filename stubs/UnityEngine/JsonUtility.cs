@@ -1,37 +1,20 @@
-// Stand-in for UnityEngine.JsonUtility: serialized fields (public or [SerializeField]) to and from JSON; also fills ScriptableObjects for Resources.
+// Stand-in for UnityEngine.JsonUtility: serialized fields (public or [SerializeField]) from JSON; fills ScriptableObjects for Resources.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static T FromJson<T>(string json)
-        {
-            object o = typeof(ScriptableObject).IsAssignableFrom(typeof(T)) ? ScriptableObject.CreateInstance(typeof(T)) : Activator.CreateInstance(typeof(T), true);
-            FromJsonOverwrite(json, o);
-            return (T)o;
-        }
-
         public static void FromJsonOverwrite(string json, object target)
         {
             using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             Populate(doc.RootElement, target);
-        }
-
-        public static string ToJson(object obj)
-        {
-            var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms))
-                WriteFields(w, obj);
-            return Encoding.UTF8.GetString(ms.ToArray());
         }
 
         static IEnumerable<FieldInfo> Fields(Type t)
@@ -91,48 +74,5 @@ namespace UnityEngine
 
         static Type[] GenericArgs(Type t, Type def) =>
             t.GetInterfaces().First(i => i.IsGenericType && i.GetGenericTypeDefinition() == def).GetGenericArguments();
-
-        static void WriteFields(Utf8JsonWriter w, object o)
-        {
-            w.WriteStartObject();
-            foreach (var f in Fields(o.GetType()))
-            {
-                w.WritePropertyName(f.Name);
-                Write(w, f.GetValue(o));
-            }
-            w.WriteEndObject();
-        }
-
-        static void Write(Utf8JsonWriter w, object v)
-        {
-            switch (v)
-            {
-                case null: w.WriteNullValue(); break;
-                case Object o: if (o == null) w.WriteNullValue(); else w.WriteStringValue(o.name); break;
-                case string s: w.WriteStringValue(s); break;
-                case bool b: w.WriteBooleanValue(b); break;
-                case Enum e: w.WriteStringValue(e.ToString()); break;
-                case float f: w.WriteNumberValue(f); break;
-                case double d: w.WriteNumberValue(d); break;
-                case IDictionary dict:
-                    w.WriteStartObject();
-                    foreach (DictionaryEntry p in dict)
-                    {
-                        w.WritePropertyName(Convert.ToString(p.Key, CultureInfo.InvariantCulture));
-                        Write(w, p.Value);
-                    }
-                    w.WriteEndObject();
-                    break;
-                case IEnumerable list:
-                    w.WriteStartArray();
-                    foreach (var x in list) Write(w, x);
-                    w.WriteEndArray();
-                    break;
-                default:
-                    if (v.GetType().IsPrimitive) w.WriteRawValue(Convert.ToString(v, CultureInfo.InvariantCulture));
-                    else WriteFields(w, v);
-                    break;
-            }
-        }
     }
 }

@@ -27,32 +27,16 @@ namespace UnityEngine
                 {
                     var v = p.Value.EnumerateObject().GetEnumerator();
                     v.MoveNext();
-                    prefs[p.Name] = v.Current.Name == "int" ? v.Current.Value.GetInt32() : v.Current.Name == "float" ? v.Current.Value.GetSingle() : (object)v.Current.Value.GetString();
+                    prefs[p.Name] = v.Current.Value.GetString();
                 }
                 return prefs;
             }
         }
 
-        public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
 
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
-
-        public static void DeleteKey(string key)
-        {
-            Prefs.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Prefs.Clear();
-            Save();
-        }
 
         static void Set(string key, object value)
         {
@@ -69,9 +53,7 @@ namespace UnityEngine
             foreach (var p in Prefs)
             {
                 w.WriteStartObject(p.Key);
-                if (p.Value is int i) w.WriteNumber("int", i);
-                else if (p.Value is float f) w.WriteNumber("float", f);
-                else w.WriteString("string", (string)p.Value);
+                w.WriteString("string", (string)p.Value);
                 w.WriteEndObject();
             }
             w.WriteEndObject();

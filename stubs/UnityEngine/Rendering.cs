@@ -47,7 +47,6 @@ namespace UnityEngine
 
         public float time { get; set; } = 5f;
         public Gradient colorGradient { get; set; } = new Gradient();
-        public int positionCount => points.Count;
 
         public void Clear() { points.Clear(); }
 
@@ -62,13 +61,12 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public float pixelsPerUnit { get; private set; }
         public Bounds bounds { get; private set; }
 
         // Non-Unity factory (Unity builds sprites from textures): a sprite of the given pixel size at 100 pixels a unit.
         public static Sprite Create(int widthPx, int heightPx, string name)
         {
-            return new Sprite { name = name, pixelsPerUnit = 100f, bounds = new Bounds(Vector3.zero, new Vector3(widthPx / 100f, heightPx / 100f, 0f)) };
+            return new Sprite { name = name, bounds = new Bounds(Vector3.zero, new Vector3(widthPx / 100f, heightPx / 100f, 0f)) };
         }
     }
 

@@ -35,7 +35,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabled0 && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -70,7 +69,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.timeD + time));
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.mb == this);
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.mb == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.mb == this && i.method == methodName);
     }
 
     public class YieldInstruction

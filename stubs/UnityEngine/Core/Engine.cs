@@ -41,7 +41,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.timeD += Time.deltaTime;
-            Time.unscaledTimeD += dt;
             Input.down.Clear();
             Input.down.UnionWith(Input.pressed);
             Input.pressed.Clear();
@@ -104,7 +103,7 @@ namespace UnityEngine
             foreach (var r in roots.ToArray()) DestroyNow(r.gameObject);
             roots.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); overlaps.Clear();
             Input.pressed.Clear(); Input.down.Clear();
-            Time.timeD = Time.unscaledTimeD = 0;
+            Time.timeD = 0;
             Time.deltaTime = Time.unscaledDeltaTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;

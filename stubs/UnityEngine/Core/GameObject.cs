@@ -32,7 +32,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public bool CompareTag(string t) => tag == t;
-        public bool activeSelf => activeSelf0;
         public bool activeInHierarchy => activeSelf0 && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)

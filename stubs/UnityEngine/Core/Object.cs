@@ -33,7 +33,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>(false).FirstOrDefault();
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type, false).FirstOrDefault();
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => FindObjectsOfType(typeof(T), includeInactive).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type, bool includeInactive = false) =>
             Engine.AllObjects.Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components)

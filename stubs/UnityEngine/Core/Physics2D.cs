@@ -52,16 +52,6 @@ namespace UnityEngine
         internal override Vector2[] Polygon() => World(points);
     }
 
-    public sealed class BoxCollider2D : Collider2D
-    {
-        public Vector2 size = Vector2.one;
-        internal override Vector2[] Polygon()
-        {
-            float x = size.x / 2, y = size.y / 2;
-            return World(new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) });
-        }
-    }
-
     public static partial class Engine
     {
         internal static readonly HashSet<(Collider2D, Collider2D)> overlaps = new HashSet<(Collider2D, Collider2D)>();

@@ -5,11 +5,10 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double timeD, unscaledTimeD;
+        internal static double timeD;
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledTimeD;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }
     }
@@ -18,7 +17,6 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => down.Contains(key);
     }
 
     public enum KeyCode

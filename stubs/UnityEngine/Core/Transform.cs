@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public Transform parent { get => parent0; set => SetParent(value); }
         public Transform root => parent0 == null ? this : parent0.root;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -47,10 +46,8 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-        public int GetSiblingIndex() => Siblings.IndexOf(this);
         public void SetSiblingIndex(int i) { var s = Siblings; s.Remove(this); s.Insert(Mathf.Clamp(i, 0, s.Count), this); }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public Transform Find(string path)
         {
@@ -63,7 +60,6 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p) => this == p || (parent0 != null && parent0.IsChildOf(p));
 
         public Vector3 position
         {

@@ -12,7 +12,7 @@ namespace FENLEVIA.UI
         private int _value;
         private Tween _countTween;
 
-        public void ChangeValue(int value, GoodsChangeType changeType, float time = 0f)
+        public void ChangeValue(int value, GoodsChangeType changeType, float time)
         {
             _countTween?.Kill();
             switch (changeType)

@@ -31,7 +31,7 @@ namespace UI.Popup
         public void OnPressedHomeButton()
         {
             OnPressedResumeButton();
-            Singleton<IngameController>.Instance.CurrCharacter.OnShowWillTitle(); // 진행 중인 볼을 멈춘다
+            Singleton<IngameController>.Instance.ShowWillTitle(); // 볼과 장애물 생성을 타이틀 상태로
             GlobalValue.isCharDistanceReset = true;
             if (GlobalValue.gameType == GameType.Normal)
                 Singleton<GameSceneManager>.Instance.ChangeScene(SceneType.Title, true, false, false);
