@@ -245,11 +245,11 @@ namespace Game.Tests
             Assert.Equal((false, false), (Play.Find<Toggle>("Bgm").isOn, Play.Find<Toggle>("Sfx").isOn));
         }
 
-        // one very short frame: the switch sound (a blank clip shorter than a frame) is still playing after it
+        // the switch sound is still playing one frame after the key
         private static bool SwitchSounds()
         {
             Engine.PressKey(KeyCode.A);
-            Engine.Step(0.0001f);
+            Engine.Step(1f / 60f);
             return Source("_effSource").isPlaying;
         }
 

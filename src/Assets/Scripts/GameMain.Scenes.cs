@@ -1,4 +1,3 @@
-using System.Reflection;
 using DG.Tweening;
 using FENLEVIA.Base;
 using FENLEVIA.BoomThrow.UI;
@@ -24,8 +23,6 @@ namespace FENLEVIA
             Set(sceneManager, "_sceneDictionary", scenes);
 
             var controller = Singleton<IngameController>.Instance;
-            object ControllerField(string field) => typeof(IngameController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
-            var bgParticle = (ParticleSystem)ControllerField("_bgParticleSystem");
             var lockColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 
             T NewScene<T>(string name, SceneType type, out SectionDictionary sections) where T : SceneBase
@@ -33,7 +30,7 @@ namespace FENLEVIA
                 var scene = AddUi<T>(name, sceneManager.transform);
                 Set(scene, "_sectionDictionary", sections = new SectionDictionary());
                 if (type != SceneType.InGame)
-                    Set(scene, "_bgParticleSystem", bgParticle);
+                    Set(scene, "_bgParticleSystem", _bgParticle);
                 scenes[type] = scene;
                 return scene;
             }
@@ -79,11 +76,10 @@ namespace FENLEVIA
             Set(title, "_notiAnimation", Pulse(noti));
 
             Set(title, "_homeGradient", Add<SpriteRenderer>("HomeGradient", Camera.main.transform));
-            var bgGradient = ((GameObject)ControllerField("_bgGradient")).transform;
             var gradients = new SpriteRenderer[2];
             for (var i = 0; i < gradients.Length; i++)
             {
-                gradients[i] = Add<SpriteRenderer>("SideGradient" + i, bgGradient);
+                gradients[i] = Add<SpriteRenderer>("SideGradient" + i, _bgGradient);
                 gradients[i].sprite = LoadSprite("Sprites/SideGradient");
                 gradients[i].gameObject.AddComponent<SkinSpriteObject>();
             }

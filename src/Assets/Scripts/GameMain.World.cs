@@ -18,6 +18,8 @@ namespace FENLEVIA
     public partial class GameMain
     {
         private const float LineWidth = 0.3f; // 공이 달리는 선의 두께
+        private ParticleSystem _bgParticle; // 타이틀과 씬들이 같이 쓰는 배경
+        private Transform _bgGradient;
 
         private void BuildManagers()
         {
@@ -74,10 +76,11 @@ namespace FENLEVIA
             Set(ingame, "_cameraTracking", cam.GetComponent<CameraTracking>());
             var bg = Add<SpriteRenderer>("Bg", cam.transform);
             Set(bg.gameObject.AddComponent<SkinColorObject>(), "_skinKey", SkinKeys.IngameBg);
-            var bgParticle = Add<ParticleSystem>("BgParticle", cam.transform);
-            Set(bgParticle.gameObject.AddComponent<SkinColorObject>(), "_skinKey", SkinKeys.IngameBgParticle);
-            Set(ingame, "_bgParticleSystem", bgParticle);
-            Set(ingame, "_bgGradient", Make("BgGradient", cam.transform));
+            _bgParticle = Add<ParticleSystem>("BgParticle", cam.transform);
+            Set(_bgParticle.gameObject.AddComponent<SkinColorObject>(), "_skinKey", SkinKeys.IngameBgParticle);
+            Set(ingame, "_bgParticleSystem", _bgParticle);
+            _bgGradient = Make("BgGradient", cam.transform).transform;
+            Set(ingame, "_bgGradient", _bgGradient.gameObject);
             var debug = Ui("Debug", ingame.transform).gameObject.AddComponent<CanvasGroup>();
             debug.alpha = 0f;
             debug.interactable = debug.blocksRaycasts = false;
