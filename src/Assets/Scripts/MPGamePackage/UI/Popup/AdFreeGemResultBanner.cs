@@ -1,9 +1,7 @@
 using FENLEVIA.Base;
-using FENLEVIA.Data;
 using FENLEVIA.Libraries;
 using FENLEVIA.Native;
 using FENLEVIA.Sdb;
-using FENLEVIA.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,13 +29,7 @@ namespace UI.Popup
 
         public override void OnPressedBanner()
         {
-            Singleton<AdManager>.Instance.ShowRewardVideo(RewardPlacement.GemReward, OnRewarded, null);
-        }
-
-        private void OnRewarded()
-        {
-            HideResultBanner();
-            Singleton<CommonTopbar>.Instance.ChangeGoodsValue(GoodsType.Gems, Singleton<GameDataManager>.Instance.userInfo.gems, GoodsChangeType.CountUp, 0.4f);
+            Singleton<AdManager>.Instance.ShowRewardVideo(RewardPlacement.GemReward, HideResultBanner, null);
         }
     }
 }
