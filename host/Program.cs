@@ -37,7 +37,7 @@ public static class Program
             switch (words[0])
             {
                 case "wait": Run(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f); break;
-                case "click": Say(Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1) ? null : "no clickable button: " + words[1]); Run(0.1f); break;
+                case "click": Say(Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1) ? null : "no clickable button: " + words[1]); Settle(); break;
                 case "key": Engine.PressKey(Enum.Parse<KeyCode>(words[1], true)); Run(0.1f); break;
                 case "toggle": Say(SetToggle(words[1], words.Length > 2 && words[2] == "on") ? null : "no toggle: " + words[1]); Run(0.1f); break;
                 case "pause": Engine.ApplicationPause(words.Length > 1 && words[1] == "on"); Run(0.1f); break;
@@ -57,6 +57,13 @@ public static class Program
     private static void Run(float seconds)
     {
         for (var t = 0f; t < seconds - 0.0001f; t += FrameTime) Engine.Step(FrameTime);
+    }
+
+    // 누른 뒤 씬 전환이 끝날 때까지 (전환 중에는 씬이 뒤로 가기를 받지 않는다)
+    private static void Settle()
+    {
+        Run(0.1f);
+        for (var t = 0f; t < 2f && Singleton<GameSceneManager>.Instance.IsTransition; t += FrameTime) Engine.Step(FrameTime);
     }
 
     private static GameObject[] Named(string name)
@@ -90,6 +97,20 @@ public static class Program
         return true;
     }
 
+    private static Color ColourOf(Component c)
+    {
+        var graphic = c.GetComponent<Graphic>();
+        if (graphic != null) return graphic.color;
+        var sprite = c.GetComponent<SpriteRenderer>();
+        return sprite != null ? sprite.color : c.GetComponent<ParticleSystem>().main.startColor.color;
+    }
+
+    private static string Hex(Color c)
+    {
+        int B(float v) => (int)Math.Round(Mathf.Clamp01(v) * 255f);
+        return $"#{B(c.r):X2}{B(c.g):X2}{B(c.b):X2}";
+    }
+
     private static string Look()
     {
         var sb = new StringBuilder();
@@ -100,9 +121,12 @@ public static class Program
         sb.AppendLine("texts: " + string.Join(", ", texts));
         var buttons = Engine.AllObjects.SelectMany(o => o.GetComponents<Button>()).Where(b => Visible(b) && b.interactable).Select(b => b.name);
         sb.AppendLine("buttons: " + string.Join(", ", buttons.Distinct()));
+        var colours = Engine.AllObjects.SelectMany(o => o.GetComponents<SkinColorObject>()).Where(Visible)
+            .GroupBy(s => s.SkinKey).Select(g => g.Key + "=" + Hex(ColourOf(g.First())));
+        sb.AppendLine("colours: " + string.Join(", ", colours));
         var ch = Singleton<IngameController>.Instance.CurrCharacter;
         if (ch != null)
-            sb.Append($"ball: {ch.CharacterState}, distance {ch.CharacterDistance:0.0}, score {Singleton<IngameController>.Instance.Score}, playing {Singleton<IngameController>.Instance.IsPlaying}, fever {ch.IsFeverMode}");
+            sb.Append($"ball: {ch.CharacterState}, distance {ch.CharacterDistance:0.0}, score {Singleton<IngameController>.Instance.Score}, playing {Singleton<IngameController>.Instance.IsPlaying}, fever {ch.IsFeverMode}, sprite {ch.transform.Find("Body").GetComponent<SpriteRenderer>().sprite?.name}");
         return sb.ToString();
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's AudioClip and AudioSource (playback state and position only, no sound).
+// Stand-in for UnityEngine's AudioClip and AudioSource (playback state and position, no sound): each
+// Play, Pause, UnPause, Stop and PlayOneShot is reported as an [Audio] log line with the clip's name.
 using System;
 using System.Collections.Generic;
 
@@ -12,7 +13,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         static readonly List<AudioSource> all = Ticking.Register<AudioSource>((s, dt, udt) => s.Step(udt));
-        AudioClip _clip;
+        AudioClip _clip, _heard; // the clip last played
         bool playing, paused;
         float oneShotLeft;
 
@@ -30,24 +31,35 @@ namespace UnityEngine
             set { _clip = value; playing = false; time = 0f; }
         }
 
+        void Report(string what)
+        {
+            var heard = _heard ?? _clip;
+            if (heard != null) Debug.Log("[Audio] " + what + " " + heard.name);
+        }
+
         public void Play()
         {
+            _heard = clip;
+            Report("play");
             playing = clip != null;
             paused = false;
             time = 0f;
         }
 
-        public void Pause() { paused = true; }
-        public void UnPause() { paused = false; }
+        public void Pause() { paused = true; Report("pause"); }
+        public void UnPause() { paused = false; Report("unpause"); }
 
         public void Stop()
         {
+            Report("stop");
             playing = paused = false;
             time = oneShotLeft = 0f;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
+            _heard = clip;
+            Report("play");
             oneShotLeft = Math.Max(oneShotLeft, clip.length / pitch);
         }
 

@@ -1,5 +1,6 @@
 using DG.Tweening;
 using FENLEVIA.Base;
+using FENLEVIA.Sdb;
 using UI.Popup;
 using UnityEngine;
 using UnityEngine.UI;
@@ -52,10 +53,11 @@ namespace FENLEVIA
 
             // 이어하기
             var cont = Popup<ContinuePopup>(PopupType.ContinuePopup, PopupShowType.ScaleUp);
+            SkinColor(AddUi<Image>("ContinueBg", cont.transform), SkinKeys.ContinueBg);
             Set(cont, "_timeText", MakeText("ContinueTime", cont.transform));
             Set(cont, "_priceText", MakeText("ContinuePrice", cont.transform));
-            Set(cont, "_videoButton", MakeButton("ContinueVideo", cont.transform, cont.OnPressedVideoButton));
-            MakeButton("Continue", cont.transform, cont.OnPressedContinueButton);
+            Set(cont, "_videoButton", SkinColor(MakeButton("ContinueVideo", cont.transform, cont.OnPressedVideoButton), SkinKeys.ContinueBtnAds));
+            SkinColor(MakeButton("Continue", cont.transform, cont.OnPressedContinueButton), SkinKeys.ContinueBtnGems);
             MakeButton("NoThanks", cont.transform, cont.OnPressedCloseButton);
 
             BuildResultPopup(Popup<ResultPopup>(PopupType.ResultPopup, PopupShowType.None));
@@ -134,7 +136,7 @@ namespace FENLEVIA
 
             var stage = AddUi<ResultStageModeArea>("StageModeArea", areas);
             stage.gameObject.AddComponent<CanvasGroup>();
-            Set(stage, "_stageText", MakeText("ResultStage", stage.transform));
+            Set(stage, "_stageText", SkinColor(MakeText("ResultStage", stage.transform), SkinKeys.ResultStageText));
             Set(stage, "_progressText", MakeText("ResultProgress", stage.transform));
             Set(stage, "_passOrFailText", MakeText("PassOrFail", stage.transform));
             Set(stage, "_rewardGemsText", MakeText("ResultStageGems", stage.transform));
@@ -151,7 +153,7 @@ namespace FENLEVIA
             {
                 var root = AddUi<CanvasRootObject>(name + "Root", bottom);
                 root.gameObject.AddComponent<CanvasGroup>();
-                MakeButton(name, root.transform, onClick);
+                SkinColor(MakeButton(name, root.transform, onClick), SkinKeys.ResultBtnCell);
                 return root;
             }
 
@@ -160,10 +162,10 @@ namespace FENLEVIA
             Set(result, "_retryButtonIcon", Ui("RetryIcon", retry.transform.GetChild(0)));
             var next = RootButton("NextStage", result.OnPressedNextStageButton);
             Set(result, "_nextStageButton", next);
-            var ranking = MakeButton("Ranking", bottom, result.OnPressedRankingButton);
+            var ranking = SkinColor(MakeButton("Ranking", bottom, result.OnPressedRankingButton), SkinKeys.ResultBtnCell);
             Set(result, "_bottomButtons", new[] { retry.transform, next.transform, ranking.transform });
-            Set(result, "_menuButton", MakeButton("Menu", bottom, result.OnPressedMenuButton).transform);
-            Set(result, "_homeButton", MakeButton("Home", bottom, result.OnPressedHomeButton).transform);
+            Set(result, "_menuButton", SkinColor(MakeButton("Menu", bottom, result.OnPressedMenuButton), SkinKeys.ResultBtnCell).transform);
+            Set(result, "_homeButton", SkinColor(MakeButton("Home", bottom, result.OnPressedHomeButton), SkinKeys.ResultBtnCell).transform);
         }
     }
 }

@@ -112,11 +112,9 @@ namespace FENLEVIA
             Set(ingameScene, "_blurObject", AddUi<CanvasRootObject>("Blur", ingameScene.transform));
             var ingame = AddUi<IngameSection>("Ingame", ingameScene.transform);
             ingameSections["Ingame"] = ingame;
-            var score = AddUi<TextMeshProUGUI>("Score", ingame.transform);
-            Set(score.gameObject.AddComponent<SkinColorObject>(), "_skinKey", SkinKeys.IngameScoreText);
-            Set(ingame, "_scoreText", score);
+            Set(ingame, "_scoreText", SkinColor(AddUi<TextMeshProUGUI>("Score", ingame.transform), SkinKeys.IngameScoreText));
             Set(ingame, "_scoreTextShadow", AddUi<TextMeshProUGUI>("ScoreShadow", ingame.transform));
-            Set(ingame, "_stageText", AddUi<TextMeshProUGUI>("TopText", ingame.transform));
+            Set(ingame, "_stageText", SkinColor(AddUi<TextMeshProUGUI>("TopText", ingame.transform), SkinKeys.IngamePhraseText));
             var controls = Ui("Controls", ingame.transform);
             Set(ingame, "_gameControlButtonParnet", controls.gameObject);
             Set(ingame, "_leftIcon", AddUi<Image>("LeftIcon", MakeButton("Left", controls, ingame.OnPressedLeftKey).transform));
@@ -138,6 +136,7 @@ namespace FENLEVIA
             cCell.openColor = Color.white;
             Set(challengeView, "_contentTrs", Grid(challengeView, challengeCell.root));
             Set(challenge, "_challengeScrollView", challengeView);
+            MakeButton("Back", challenge.transform, challenge.OnPressedBackKey);
 
             // 공 상점: 목록과 뽑기
             var ballStore = NewScene<BallStoreScene>("BallStore", SceneType.BallStore, out var ballSections);
@@ -158,7 +157,7 @@ namespace FENLEVIA
             Set(ballList, "_dicePriceText", MakeText("DicePrice", randomButton.transform));
             var ballGet = AddUi<BallGetSection>("BallGet", ballStore.transform);
             Set(ballGet, "sectionAnimator", MakeAnimator(ballGet.gameObject, ("In", 1f, new[] { (0.9f, "OnEndedSectionAnimation") })));
-            MakeButton("Back", ballGet.transform, ballGet.OnPressedBack);
+            MakeButton("Back", ballStore.transform, ballStore.OnPressedBackKey); // 뽑기 섹션이면 섹션으로 넘긴다
             ballSections["BallList"] = ballList;
             ballSections["BallGet"] = ballGet;
 
@@ -186,6 +185,7 @@ namespace FENLEVIA
             Set(freeGem, "_rectTrs", freeGem.transform);
             Set(storeList, "_storeFreeGem", freeGem);
             Set(gemStore, "_storeList", storeList);
+            MakeButton("Back", gemStore.transform, gemStore.OnPressedBackKey);
 
             // 상단바: CanvasGroup 을 가진 부모 밖에 두어 팝업 중에도 누를 수 있다
             var topbar = AddUi<CommonTopbar>("Topbar", _canvas);

@@ -74,10 +74,8 @@ namespace FENLEVIA
 
             var ingame = Add<IngameController>("IngameController", transform);
             Set(ingame, "_cameraTracking", cam.GetComponent<CameraTracking>());
-            var bg = Add<SpriteRenderer>("Bg", cam.transform);
-            Set(bg.gameObject.AddComponent<SkinColorObject>(), "_skinKey", SkinKeys.IngameBg);
-            _bgParticle = Add<ParticleSystem>("BgParticle", cam.transform);
-            Set(_bgParticle.gameObject.AddComponent<SkinColorObject>(), "_skinKey", SkinKeys.IngameBgParticle);
+            SkinColor(Add<SpriteRenderer>("Bg", cam.transform), SkinKeys.IngameBg);
+            _bgParticle = SkinColor(Add<ParticleSystem>("BgParticle", cam.transform), SkinKeys.IngameBgParticle);
             Set(ingame, "_bgParticleSystem", _bgParticle);
             _bgGradient = Make("BgGradient", cam.transform).transform;
             Set(ingame, "_bgGradient", _bgGradient.gameObject);
