@@ -1,9 +1,11 @@
 // Test helper: starts the game the way host/ does and plays it with frames, clicks and keys.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using FENLEVIA;
+using FENLEVIA.Data;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -21,7 +23,10 @@ namespace Game.Tests
         public static void Start(bool restart = false, RuntimePlatform platform = RuntimePlatform.Android)
         {
             Engine.Reset();
-            // BillingManager keeps the store controller in statics that a process restart would drop
+            // statics that a process restart would drop: GlobalValue's run state, BillingManager's store controller
+            foreach (var f in typeof(GlobalValue).GetFields(BindingFlags.Public | BindingFlags.Static))
+                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            GlobalValue.spawnPosList = new List<float>();
             foreach (var name in new[] { "storeController", "extensionProvider" })
                 typeof(FENLEVIA.Native.BillingManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             if (!restart)

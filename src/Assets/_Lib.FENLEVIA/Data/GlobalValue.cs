@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LineBomb.Ingame;
 using UI.Popup;
-using UnityEngine;
 
 namespace FENLEVIA.Data
 {
@@ -12,7 +11,7 @@ namespace FENLEVIA.Data
         public static int currChallengeIdx;
         public static int challengeCount;
         public static int currChallengeMaxObstacleCount;
-        public static List<float> spawnPosList;
+        public static List<float> spawnPosList = new List<float>();
         public static int newBallId;
         public static bool ignoreMapGene;
         public static bool isCharDistanceReset;
@@ -23,21 +22,5 @@ namespace FENLEVIA.Data
         public static bool isLackGemTitle;
         public static bool isPassedTitleToStart;
         public static PopupType savePopupTypeDuringGame;
-
-        static GlobalValue()
-        {
-            Reset();
-            Engine.Resetters.Add(Reset);
-        }
-
-        private static void Reset()
-        {
-            gameType = GameType.Normal;
-            currChallengeIdx = challengeCount = currChallengeMaxObstacleCount = newBallId = 0;
-            spawnPosList = new List<float>();
-            ignoreMapGene = isCharDistanceReset = isClearStage = isContinueFree = false;
-            isGoGemStoreDuringGame = isImmediatelyGetBall = isLackGemTitle = isPassedTitleToStart = false;
-            savePopupTypeDuringGame = default(PopupType);
-        }
     }
 }

@@ -6,11 +6,6 @@ namespace FENLEVIA.Libraries
     {
         private static T instance;
 
-        static Singleton()
-        {
-            Engine.Resetters.Add(() => instance = null);
-        }
-
         public static T Instance
         {
             get

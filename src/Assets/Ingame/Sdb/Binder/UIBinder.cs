@@ -4,8 +4,8 @@ using FENLEVIA.Sdb;
 namespace FENLEVIA.UI
 {
     public enum GoodsType {
-        None,
-        Gems
+        Gems,
+        None
     }
 
     public enum GoodsChangeType
