@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Social (Unity's sign-in and ranking API): the best score per leaderboard is kept locally in PlayerPrefs.
+// Stand-in for UnityEngine.Social (Unity's ranking API: score reports and the leaderboard): reports are logged, the best score per leaderboard is kept locally in PlayerPrefs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +17,7 @@ namespace UnityEngine
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
+            Debug.Log("[Ranking] report " + board + ": " + score);
             var scores = LoadScores();
             if (!scores.TryGetValue(board, out long best) || score > best)
             {

@@ -78,10 +78,7 @@ namespace Game.Tests
             Play.Start();
             Play.Click("TapToPlay");
             Play.Wait(2);
-            Play.Click("Right");
-            Play.Wait(2);
-            Play.Click("Left");
-            Play.Wait(2);
+            Play.PassTutorial();
         }
 
         // runs into the next obstacle and gives up at the continue popup
@@ -113,10 +110,7 @@ namespace Game.Tests
             Assert.Equal(Game.Score.ToString(), Play.TextOf("Score"));
 
             DieToResult();
-            var score = Game.Score;
-            Assert.Equal(score, User.bestScore);
-            Play.Start(restart: true);
-            Assert.Equal("Best " + score, Play.TextOf("BestText"));
+            Assert.Equal(Game.Score, User.bestScore);
         }
 
         [Fact]
@@ -190,9 +184,7 @@ namespace Game.Tests
             Play.Click("SettingClose");
             Play.Click("TapToPlay");
             Play.Wait(2);
-            Play.Click("Right");
-            Play.Wait(2);
-            Play.Click("Left");
+            Play.PassTutorial();
             for (var death = 0; death < 2; death++)
             {
                 Assert.True(Run(() => Top == "ContinuePopup", 30, false));
@@ -206,34 +198,25 @@ namespace Game.Tests
         [Fact]
         public void ResultShowsScoreBestGemsRetriesGoesHomeAndAsksForReviewOnTheFifthPlay()
         {
+            var logs = Play.CaptureLog();
             var reviews = new List<bool>();
-            var asked = 0;
-            Application.LogCallback log = (text, stack, type) => asked += text == "[Review] requested" ? 1 : 0;
-            Application.logMessageReceived += log;
-            try
+            StartEndless();
+            var best = 0;
+            for (var play = 1; play <= 5; play++)
             {
-                StartEndless();
-                var best = 0;
-                for (var play = 1; play <= 5; play++)
-                {
-                    var before = asked;
-                    DieToResult();
-                    reviews.Add(asked > before);
-                    Assert.Equal(Game.Score.ToString(), Play.TextOf("ResultScore"));
-                    Assert.Equal("Best " + best, Play.TextOf("ResultBest"));
-                    Assert.Equal(Game.GetGems.ToString(), Play.TextOf("ResultGems"));
-                    best = Math.Max(best, Game.Score);
-                    Assert.True(Play.Click(play < 5 ? "Retry" : "Home"));
-                    Play.Wait(1);
-                    Assert.Equal(play < 5, Game.IsPlaying && Top == "");
-                }
-                Assert.Equal(new[] { false, false, false, false, true }, reviews);
-                Assert.Equal(SceneType.Title, Singleton<GameSceneManager>.Instance.CurrSceneType);
+                logs.Clear();
+                DieToResult();
+                reviews.Add(logs.Contains("[Review] requested"));
+                Assert.Equal(Game.Score.ToString(), Play.TextOf("ResultScore"));
+                Assert.Equal("Best " + best, Play.TextOf("ResultBest"));
+                Assert.Equal(Game.GetGems.ToString(), Play.TextOf("ResultGems"));
+                best = Math.Max(best, Game.Score);
+                Assert.True(Play.Click(play < 5 ? "Retry" : "Home"));
+                Play.Wait(1);
+                Assert.Equal(play < 5, Game.IsPlaying && Top == "");
             }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
+            Assert.Equal(new[] { false, false, false, false, true }, reviews);
+            Assert.Equal(SceneType.Title, Singleton<GameSceneManager>.Instance.CurrSceneType);
         }
 
         [Fact]

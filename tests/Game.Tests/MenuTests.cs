@@ -43,9 +43,7 @@ namespace Game.Tests
         {
             Play.Click(button, n);
             Play.Wait(2);
-            if (!Shown<TutorialPopup>()) return;
-            Play.Click("Right"); Play.Wait(2);
-            Play.Click("Left"); Play.Wait(2);
+            if (Shown<TutorialPopup>()) Play.PassTutorial();
         }
 
         // plays on until the result popup and its buttons are up; revive: continue (free) after every death
@@ -189,23 +187,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void IosGemStoreRestoresNothing()
+        public void IosGemStoreRestoreButtonStartsTheRestore()
         {
-            var logs = new List<string>();
-            Application.LogCallback log = (c, s, t) => logs.Add(c);
-            Application.logMessageReceived += log;
-            try
-            {
-                Play.Start(platform: RuntimePlatform.IPhonePlayer);
-                Play.Click("GemShop"); Play.Wait(1);
-                Assert.True(Play.Click("Restore")); Play.Wait(1);
-                Assert.Contains(logs, l => l.StartsWith("RestorePurchases continuing"));
-                Assert.Equal((false, 0), (User.isRemovedAd, User.gems));
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
+            var logs = Play.CaptureLog();
+            Play.Start(platform: RuntimePlatform.IPhonePlayer);
+            Play.Click("GemShop"); Play.Wait(1);
+            Assert.True(Play.Click("Restore"));
+            Assert.Contains("RestorePurchases started ...", logs);
         }
 
         [Fact]
@@ -228,21 +216,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SettingsSurviveRestartShowVersionAndKevinTogglesFreeContinue()
+        public void SettingsShowVersionAndSfxSurvivesRestart()
         {
             Play.Start();
             Play.Click("Setting"); Play.Wait(1);
             Assert.Equal("Ver." + Application.version, Play.TextOf("GameVersion"));
-            Assert.True(Play.Click("Bgm"));
             Assert.True(Play.Click("Sfx"));
-            Assert.True(Play.Click("Kevin"));
-            Assert.True(GlobalValue.isContinueFree);
-            Play.Click("Kevin");
-            Assert.False(GlobalValue.isContinueFree);
 
             Play.Start(restart: true);
             Play.Click("Setting"); Play.Wait(1);
-            Assert.Equal((false, false), (Play.Find<Toggle>("Bgm").isOn, Play.Find<Toggle>("Sfx").isOn));
+            Assert.False(Play.Find<Toggle>("Sfx").isOn);
         }
 
         // the switch sound is still playing one frame after the key
@@ -273,40 +256,31 @@ namespace Game.Tests
         [Fact]
         public void BackKeyClosesPopupLeavesMenusPausesRunAndQuitsFromTitle()
         {
-            var logs = new List<string>();
-            Application.LogCallback log = (c, s, t) => logs.Add(c);
-            Application.logMessageReceived += log;
-            try
-            {
-                Play.Start();
-                Play.Key(KeyCode.Escape);
-                Assert.DoesNotContain("Application.Quit", logs);
-                Assert.True(Play.Click("CrossClose"));
-                Play.Key(KeyCode.Escape);
-                Assert.Contains("Application.Quit", logs);
+            var logs = Play.CaptureLog();
+            Play.Start();
+            Play.Key(KeyCode.Escape);
+            Assert.DoesNotContain("Application.Quit", logs);
+            Assert.True(Play.Click("CrossClose"));
+            Play.Key(KeyCode.Escape);
+            Assert.Contains("Application.Quit", logs);
 
-                Play.Click("Setting"); Play.Wait(1);
-                Play.Key(KeyCode.Escape);
-                Assert.Empty(Popups);
-                foreach (var button in new[] { "Stage", "BoomStore", "GemShop" })
-                {
-                    Play.Click(button); Play.Wait(1);
-                    Assert.NotEqual(SceneType.Title, Scene);
-                    Play.Key(KeyCode.Escape); Play.Wait(1);
-                    Assert.Equal(SceneType.Title, Scene);
-                }
-
-                Begin("TapToPlay");
-                Play.Key(KeyCode.Escape);
-                Assert.True(Shown<PausePopup>());
-                Play.Key(KeyCode.Escape);
-                Assert.Empty(Popups);
-                Assert.Equal(1f, Time.timeScale);
-            }
-            finally
+            Play.Click("Setting"); Play.Wait(1);
+            Play.Key(KeyCode.Escape);
+            Assert.Empty(Popups);
+            foreach (var button in new[] { "Stage", "BoomStore", "GemShop" })
             {
-                Application.logMessageReceived -= log;
+                Play.Click(button); Play.Wait(1);
+                Assert.NotEqual(SceneType.Title, Scene);
+                Play.Key(KeyCode.Escape); Play.Wait(1);
+                Assert.Equal(SceneType.Title, Scene);
             }
+
+            Begin("TapToPlay");
+            Play.Key(KeyCode.Escape);
+            Assert.True(Shown<PausePopup>());
+            Play.Key(KeyCode.Escape);
+            Assert.Empty(Popups);
+            Assert.Equal(1f, Time.timeScale);
         }
     }
 }

@@ -42,6 +42,24 @@ namespace Game.Tests
             Wait(1.5f);
         }
 
+        // the first play's tutorial: jump, then switch
+        public static void PassTutorial()
+        {
+            Click("Right");
+            Wait(2);
+            Click("Left");
+            Wait(2);
+        }
+
+        private static List<string> _log;
+
+        // Debug.Log lines from now on
+        public static List<string> CaptureLog()
+        {
+            if (_log == null) Application.logMessageReceived += (text, stack, type) => _log.Add(text);
+            return _log = new List<string>();
+        }
+
         public static void Wait(float seconds)
         {
             for (var t = 0f; t < seconds - 0.0001f; t += 1f / 60f) Engine.Step(1f / 60f);

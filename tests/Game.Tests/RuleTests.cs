@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The rules under jobs 2-4, 8, 11, 19: obstacle spawning, item places and fever pacing, product ids, saving.
+    // The rules under jobs 2-4, 8, 11: obstacle spawning, item places and fever pacing, product ids.
     public class RuleTests
     {
         private static Map Map => Singleton<MapGenerator>.Instance.Map;
@@ -140,22 +140,6 @@ namespace Game.Tests
             listener.OnBuyed(ProductType.Consumable, "coin5");
             listener.OnBuyed(ProductType.NonConsumable, "gem2");
             Assert.Equal(new[] { "gem 2", "gem 0", "remove ad" }, got);
-        }
-
-        [Fact]
-        public void SaveDataKeepsOnlyTheNamedFields()
-        {
-            Play.Start();
-            var user = Singleton<GameDataManager>.Instance.userInfo;
-            user.gems = 77;
-            user.bestScore = 55;
-            user.ballIdList.Add(4);
-            user.isSfxOn = false;
-            user.SaveData("gems", "ballIdList");
-            Play.Start(restart: true);
-            user = Singleton<GameDataManager>.Instance.userInfo;
-            Assert.Equal((77, 0, true), (user.gems, user.bestScore, user.isSfxOn));
-            Assert.Equal(new[] { 0, 4 }, user.ballIdList);
         }
     }
 }

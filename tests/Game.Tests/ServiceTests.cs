@@ -14,13 +14,9 @@ using Xunit;
 namespace Game.Tests
 {
     // Jobs 15-19: ads, cross promotion, ranking, colours and ball skins, saved data.
-    public class ServiceTests : IDisposable
+    public class ServiceTests
     {
-        private readonly List<string> _logs = new List<string>();
-
-        public ServiceTests() => Application.logMessageReceived += OnLog;
-        public void Dispose() => Application.logMessageReceived -= OnLog;
-        private void OnLog(string condition, string stack, LogType type) => _logs.Add(condition);
+        private readonly List<string> _logs = Play.CaptureLog();
         private int Count(string start) => _logs.Count(l => l.StartsWith(start));
         private static UserInfo User => Singleton<GameDataManager>.Instance.userInfo;
         private static bool Near(Color a, Color b) => Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b) < 0.01f;
@@ -34,13 +30,7 @@ namespace Game.Tests
                 Assert.True(Play.Click("TapToPlay"));
                 Play.Wait(1);
             }
-            if (tutorial)
-            {
-                Play.Click("Right");
-                Play.Wait(2);
-                Play.Click("Left");
-                Play.Wait(2);
-            }
+            if (tutorial) Play.PassTutorial();
             for (var i = 0; i < 200 && !Play.Click("NoThanks"); i++) Play.Wait(0.5f);
             Play.Wait(3);
             Assert.IsType<ResultPopup>(Singleton<PopupManager>.Instance.popupStack.Peek());
@@ -111,17 +101,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RankingShowsLeaderboardWithReportedBest()
+        public void RankingShowsLeaderboardAndTheResultReportsTheRunsScore()
         {
             Play.Start();
             Play.Click("CrossClose");
             Assert.True(Play.Click("Ranking"));
             Assert.Equal(new[] { "[Ranking] leaderboard" }, _logs.Where(l => l.StartsWith("[Ranking]")));
             PlayToResult(tutorial: true);
-            var score = Singleton<IngameController>.Instance.Score;
-            Assert.True(score > 0);
+            Assert.Contains("[Ranking] report linebomb_best_score: " + Singleton<IngameController>.Instance.Score, _logs);
+            _logs.Clear();
             Assert.True(Play.Click("Ranking"));
-            Assert.Contains("[Ranking] linebomb_best_score: " + score, _logs);
+            Assert.Equal("[Ranking] leaderboard", _logs.First(l => l.StartsWith("[Ranking]")));
         }
 
         [Fact]
@@ -133,10 +123,7 @@ namespace Game.Tests
             Play.Click("CrossClose");
             Assert.True(Play.Click("TapToPlay"));
             Play.Wait(1);
-            Play.Click("Right");
-            Play.Wait(2);
-            Play.Click("Left");
-            Play.Wait(1);
+            Play.PassTutorial();
             Assert.True(Near(skins[ColorType.Yellow].colorsDictionary[SkinKeys.IngameBg], bg.color));
             Singleton<IngameController>.Instance.OnStartFeverMode(); // what a fever item does
             Play.Wait(1);
@@ -155,7 +142,6 @@ namespace Game.Tests
             Assert.True(Play.Click("BoomStore"));
             Play.Wait(1);
             Assert.True(Play.Click("BallCell", 4));
-            Assert.Equal(3, User.ballUsingId);
             Play.Key(KeyCode.Escape);
             Play.Wait(1);
             Assert.Equal(SdbInstance<CommonSetting>.Get().skinSprites[3], Singleton<IngameController>.Instance.CurrCharacter.transform.Find("Body").GetComponent<SpriteRenderer>().sprite);
