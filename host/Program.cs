@@ -74,7 +74,7 @@ public static class Program
     // 같은 이름의 셀 버튼은 n 번째 (1부터)
     private static bool Click(string name, int n)
     {
-        var go = Named(name).Where(o => o.GetComponent<Button>() != null && Visible(o.transform)).Skip(n - 1).FirstOrDefault();
+        var go = Named(name).Where(o => o.GetComponent<Button>() != null && Visible(o.transform) && EventSystem.CanClick(o)).Skip(n - 1).FirstOrDefault();
         return go != null && EventSystem.Click(go);
     }
 
@@ -119,7 +119,7 @@ public static class Program
         var texts = Engine.AllObjects.SelectMany(o => o.GetComponents<Text>()).Where(Visible).Select(t => t.name + "=\"" + t.text + "\"")
             .Concat(Engine.AllObjects.SelectMany(o => o.GetComponents<TMPro.TMP_Text>()).Where(t => Visible(t) && t.alpha > 0f).Select(t => t.name + "=\"" + t.text + "\""));
         sb.AppendLine("texts: " + string.Join(", ", texts));
-        var buttons = Engine.AllObjects.SelectMany(o => o.GetComponents<Button>()).Where(b => Visible(b) && b.interactable).Select(b => b.name);
+        var buttons = Engine.AllObjects.SelectMany(o => o.GetComponents<Button>()).Where(b => Visible(b) && EventSystem.CanClick(b.gameObject)).Select(b => b.name);
         sb.AppendLine("buttons: " + string.Join(", ", buttons.Distinct()));
         var colours = Engine.AllObjects.SelectMany(o => o.GetComponents<SkinColorObject>()).Where(Visible)
             .GroupBy(s => s.SkinKey).Select(g => g.Key + "=" + Hex(ColourOf(g.First())));

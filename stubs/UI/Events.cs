@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events (UnityAction, UnityEvent) and UnityEngine.EventSystems (pointer data, clicks).
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.UI;
 
 namespace UnityEngine.Events
@@ -38,31 +39,44 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    // Click entry point for the host and tests: a click reaches an active, enabled, interactable
-    // Button/Toggle only when every CanvasGroup above it is interactable and blocks raycasts.
+    // Click entry point for the host and tests. A click reaches an active, enabled, interactable, non-zero-sized
+    // Button/Toggle whose CanvasGroups are interactable and block raycasts, unless a raycast-target Image that
+    // stretches over its canvas is drawn after it (later in the hierarchy, depth first), as Unity's raycast answers.
     public static class EventSystem
     {
-        public static bool Click(GameObject target)
+        public static bool CanClick(GameObject target)
         {
             if (target == null || !target.activeInHierarchy) return false;
             Selectable s = target.GetComponent<Button>();
             if (s == null) s = target.GetComponent<Toggle>();
-            if (s == null || !s.enabled || !s.interactable || !GroupsAllow(target.transform)) return false;
+            if (s == null || !s.enabled || !s.interactable || !GroupsAllow(target.transform, true)) return false;
             var scale = target.transform.lossyScale; // 크기가 0 인 버튼은 레이캐스트에 걸리지 않는다
             if (scale.x == 0f || scale.y == 0f) return false;
-            if (s is Button b) b.onClick.Invoke();
-            else ((Toggle)s).isOn = !((Toggle)s).isOn;
+            return !Engine.AllObjects.SkipWhile(o => o != target).Skip(1).Any(Covers);
+        }
+
+        public static bool Click(GameObject target)
+        {
+            if (!CanClick(target)) return false;
+            var toggle = target.GetComponent<Toggle>();
+            if (toggle != null) toggle.isOn = !toggle.isOn;
+            else target.GetComponent<Button>().onClick.Invoke();
             return true;
         }
 
-        private static bool GroupsAllow(Transform t)
+        private static bool Covers(GameObject o)
+        {
+            var image = o.GetComponent<Image>();
+            return image != null && o.activeInHierarchy && image.enabled && image.raycastTarget && image.rectTransform.anchorMin == Vector2.zero
+                && image.rectTransform.anchorMax == Vector2.one && GroupsAllow(o.transform, false);
+        }
+
+        private static bool GroupsAllow(Transform t, bool interactable)
         {
             for (; t != null; t = t.parent)
             {
                 var g = t.GetComponent<CanvasGroup>();
-                if (g == null || !g.enabled) continue;
-                if (!g.interactable || !g.blocksRaycasts) return false;
-                if (g.ignoreParentGroups) break;
+                if (g != null && g.enabled && (!g.blocksRaycasts || interactable && !g.interactable)) return false;
             }
             return true;
         }

@@ -6,6 +6,7 @@ namespace UnityEngine.UI
     public abstract class Graphic : Behaviour
     {
         public virtual Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => GetComponent<RectTransform>();
     }
 

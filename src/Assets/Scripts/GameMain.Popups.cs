@@ -1,6 +1,7 @@
 using DG.Tweening;
 using FENLEVIA.Base;
 using FENLEVIA.Sdb;
+using FENLEVIA.UI;
 using UI.Popup;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,13 +12,14 @@ namespace FENLEVIA
     {
         private void BuildPopups()
         {
-            var manager = Add<PopupManager>("PopupManager", _canvas);
+            var manager = AddUi<PopupManager>("PopupManager", _canvas);
             var popups = new PopupDictionary();
             Set(manager, "_popupDictionary", popups);
+            Set(manager, "_dimmingImage", ScreenCover("Dimming", manager.transform));
 
             T Popup<T>(PopupType type, PopupShowType showType) where T : PopupBase
             {
-                var popup = AddUi<T>(typeof(T).Name, _canvas);
+                var popup = AddUi<T>(typeof(T).Name, manager.transform);
                 popup.gameObject.AddComponent<CanvasGroup>();
                 popup.popupShowType = showType;
                 popups[type] = popup;
@@ -62,8 +64,9 @@ namespace FENLEVIA
 
             BuildResultPopup(Popup<ResultPopup>(PopupType.ResultPopup, PopupShowType.None));
 
-            // 튜토리얼: 화면 버튼(Left/Right)은 다른 부모 아래라 막지 않는다
+            // 튜토리얼: 아래의 화면 버튼(Left/Right)을 눌러야 하므로 배경을 깔지 않는다
             var tuto = Popup<TutorialPopup>(PopupType.TutorialPopup, PopupShowType.None);
+            tuto.isDimming = false;
             var tweens = new DOTweenAnimation[2];
             for (var i = 0; i < 2; i++)
             {
@@ -91,6 +94,13 @@ namespace FENLEVIA
             var allClear = Popup<StageAllClearPopup>(PopupType.StageAllClearPopup, PopupShowType.Common);
             MakeButton("InfiniteMode", allClear.transform, allClear.OnPressedInfiniteMode);
             MakeButton("AllClearClose", allClear.transform, allClear.OnPressedCloseButton);
+
+            // 상단바: 팝업보다 나중에 그려져 이어하기/결과 팝업 위에서도 누를 수 있다
+            var topbar = AddUi<CommonTopbar>("Topbar", _canvas);
+            var gems = AddUi<GoodsArea>("Gems", topbar.transform);
+            Set(gems, "_valueText", MakeText("GemValue", gems.transform));
+            MakeButton("GemButton", gems.transform, topbar.OnPressedGemButton);
+            Set(topbar, "_goodsDictionary", new GoodsDictionary { { GoodsType.Gems, gems } });
         }
 
         private void BuildResultPopup(ResultPopup result)

@@ -15,7 +15,7 @@ namespace FENLEVIA
 {
     public partial class GameMain
     {
-        // 씬 매니저, 씬과 섹션, 셀 프리팹, 크로스 프로모션, 상단바
+        // 씬 매니저, 씬과 섹션, 셀 프리팹, 크로스 프로모션
         private void BuildScenes()
         {
             var sceneManager = AddUi<GameSceneManager>("GameSceneManager", _canvas);
@@ -85,9 +85,16 @@ namespace FENLEVIA
             }
             Set(title, "_gradients", gradients);
 
-            // 크로스 프로모션: 전면(비활성으로 시작)과 배너
+            // 크로스 프로모션: 배너와 전면(비활성으로 시작, 화면을 덮는 배경 위에 내용)
+            var banner = AddUi<CrossBanner>("CrossBannerArea", t);
+            var bannerButton = AddUi<Button>("CrossBanner", banner.transform);
+            Set(banner, "button", bannerButton);
+            Set(banner, "bg", bannerButton.gameObject.AddComponent<Image>());
+            Set(banner, "appIcon", AddUi<Image>("AppIcon", banner.transform));
+
             var inter = AddUi<CrossIntersitial>("CrossInter", t);
             inter.gameObject.SetActive(false);
+            ScreenCover("CrossDimming", inter.transform);
             var interOpen = MakeButton("CrossOpen", inter.transform, inter.OnPressedIntersitial);
             var interPlay = AddUi<Image>("CrossPlay", interOpen.transform);
             var interClose = MakeButton("CrossClose", inter.transform, inter.OnPressedCloseButton);
@@ -96,12 +103,6 @@ namespace FENLEVIA
             Set(inter, "playImg", interPlay);
             Set(inter, "playAni", Pulse(interPlay.gameObject));
             Set(title, "_crossInter", inter);
-
-            var banner = AddUi<CrossBanner>("CrossBannerArea", t);
-            var bannerButton = AddUi<Button>("CrossBanner", banner.transform);
-            Set(banner, "button", bannerButton);
-            Set(banner, "bg", bannerButton.gameObject.AddComponent<Image>());
-            Set(banner, "appIcon", AddUi<Image>("AppIcon", banner.transform));
 
             var cross = Singleton<CrossPromotionManager_new>.Instance;
             Set(cross, "_crossBanner", banner);
@@ -187,12 +188,6 @@ namespace FENLEVIA
             Set(gemStore, "_storeList", storeList);
             MakeButton("Back", gemStore.transform, gemStore.OnPressedBackKey);
 
-            // 상단바: CanvasGroup 을 가진 부모 밖에 두어 팝업 중에도 누를 수 있다
-            var topbar = AddUi<CommonTopbar>("Topbar", _canvas);
-            var gems = AddUi<GoodsArea>("Gems", topbar.transform);
-            Set(gems, "_valueText", MakeText("GemValue", gems.transform));
-            MakeButton("GemButton", gems.transform, topbar.OnPressedGemButton);
-            Set(topbar, "_goodsDictionary", new GoodsDictionary { { GoodsType.Gems, gems } });
         }
     }
 }

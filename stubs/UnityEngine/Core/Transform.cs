@@ -46,6 +46,7 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
+        public int GetSiblingIndex() => Siblings.IndexOf(this);
         public void SetSiblingIndex(int i) { var s = Siblings; s.Remove(this); s.Insert(Mathf.Clamp(i, 0, s.Count), this); }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
@@ -101,6 +102,7 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta;
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition
         {
             get => localPosition;

@@ -5,6 +5,7 @@ using FENLEVIA.Base;
 using FENLEVIA.Libraries;
 using FENLEVIA.UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace UI.Popup
 {
@@ -16,6 +17,7 @@ namespace UI.Popup
     public class PopupManager : Singleton<PopupManager>
     {
         [SerializeField] private PopupDictionary _popupDictionary;
+        [SerializeField] private Image _dimmingImage; // 화면을 덮어 아래 터치를 막는 배경
 
         public readonly Stack<PopupBase> popupStack = new Stack<PopupBase>();
         private readonly HashSet<PopupBase> _topbarPopups = new HashSet<PopupBase>();
@@ -23,6 +25,7 @@ namespace UI.Popup
         public void PreInitPopupManager()
         {
             popupStack.Clear();
+            RefreshDimming();
             foreach (var pair in _popupDictionary)
             {
                 pair.Value.PreInit();
@@ -51,7 +54,31 @@ namespace UI.Popup
             while (isWaitTransition && Singleton<GameSceneManager>.Instance.IsTransition)
                 yield return null;
 
+            popup.transform.SetAsLastSibling();
+            RefreshDimming();
             yield return popup.ShowPopup();
+        }
+
+        // 떠 있는 팝업 중 맨 위의 isDimming 팝업 바로 아래에 배경을 둔다
+        private void RefreshDimming()
+        {
+            PopupBase top = null;
+            foreach (var popup in popupStack)
+            {
+                if (popup.isDimming)
+                {
+                    top = popup;
+                    break;
+                }
+            }
+
+            _dimmingImage.gameObject.SetActive(top != null);
+            if (top == null)
+                return;
+
+            var dim = _dimmingImage.transform;
+            var index = top.transform.GetSiblingIndex();
+            dim.SetSiblingIndex(dim.GetSiblingIndex() < index ? index - 1 : index);
         }
 
         public void PopHidePopup()
@@ -65,6 +92,7 @@ namespace UI.Popup
 
             popup.StopAllCoroutines();
             popup.StartCoroutine(popup.HidePopup());
+            RefreshDimming();
         }
 
         public bool IsTopPopup(PopupType type)
