@@ -257,8 +257,8 @@ namespace Game.Tests
             Play.Start();
             Play.Click("TapToPlay");
             Play.Wait(1);
-            // obstacle counts per stage group in Sdb/Stage.json: 1 → 6, 2 → 7-8, 3 → 9-10, 4 → 15-16
-            Func<int> group = () => GlobalValue.currChallengeMaxObstacleCount switch { 6 => 1, <= 8 => 2, <= 10 => 3, _ => 4 };
+            // obstacle counts per stage group in Sdb/Stage.json: 1 → 6, 2 → 21-24, 3 → 27-30, 4 → 45-48
+            Func<int> group = () => GlobalValue.currChallengeMaxObstacleCount switch { 6 => 1, <= 24 => 2, <= 30 => 3, _ => 4 };
             var groups = new List<int> { group() };
             for (var i = 0; i < 10; i++)
             {
