@@ -74,7 +74,7 @@ public static class Program
     // 같은 이름의 셀 버튼은 n 번째 (1부터)
     private static bool Click(string name, int n)
     {
-        var go = Named(name).Where(o => o.GetComponent<Button>() != null && Visible(o.transform) && EventSystem.CanClick(o)).Skip(n - 1).FirstOrDefault();
+        var go = Named(name).Where(o => o.GetComponent<Button>() != null && Visible(o.transform)).Skip(n - 1).FirstOrDefault();
         return go != null && EventSystem.Click(go);
     }
 

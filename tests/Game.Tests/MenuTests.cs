@@ -122,6 +122,9 @@ namespace Game.Tests
             Play.Wait(2);
             Assert.True(Shown<PausePopup>());
             Assert.Equal(d, ball.CharacterDistance);
+            Assert.False(Play.Click("Pause")); // the popup's backdrop covers the game
+            Assert.False(Play.Click("Right"));
+            Assert.Single(Popups);
             Assert.True(Play.Click("Resume"));
             Assert.NotEqual(d, ball.CharacterDistance);
             Assert.Empty(Popups);
@@ -135,7 +138,6 @@ namespace Game.Tests
         public void BallStoreRandomBallForGemsChooseSkinTooFewGemsGoToGemStoreAndBack()
         {
             Play.Start();
-            Play.Click("CrossClose"); // the title's cross interstitial holds the back key while up
             User.gems = 150;
             User.SaveData("gems");
             Play.Click("BoomStore"); Play.Wait(1);
@@ -200,7 +202,6 @@ namespace Game.Tests
         public void GemStoreFromTheContinuePopupReturnsToItWithTheGameOn()
         {
             Play.Start();
-            Play.Click("CrossClose");
             Begin("TapToPlay");
             Assert.True(Until(() => Shown<ContinuePopup>()));
             Assert.True(Play.Click("GemButton")); Play.Wait(1);
@@ -257,7 +258,7 @@ namespace Game.Tests
         public void BackKeyClosesPopupLeavesMenusPausesRunAndQuitsFromTitle()
         {
             var logs = Play.CaptureLog();
-            Play.Start();
+            Play.Start(keepCrossInterstitial: true);
             Play.Key(KeyCode.Escape);
             Assert.DoesNotContain("Application.Quit", logs);
             Assert.True(Play.Click("CrossClose"));

@@ -19,8 +19,9 @@ namespace Game.Tests
     {
         private static string _data;
 
-        // A new player (empty save folder), or a restart of the last one.
-        public static void Start(bool restart = false, RuntimePlatform platform = RuntimePlatform.Android)
+        // A new player (empty save folder), or a restart of the last one; the title's cross-promotion
+        // interstitial is closed first, as a player does, unless the test looks at it.
+        public static void Start(bool restart = false, RuntimePlatform platform = RuntimePlatform.Android, bool keepCrossInterstitial = false)
         {
             Engine.Reset();
             // statics that a process restart would drop: GlobalValue's run state, BillingManager's store controller
@@ -40,6 +41,7 @@ namespace Game.Tests
             UnityEngine.Random.InitState(1);
             new GameObject("GameMain").AddComponent<GameMain>();
             Wait(1.5f);
+            if (!keepCrossInterstitial) Click("CrossClose");
         }
 
         // the first play's tutorial: jump, then switch

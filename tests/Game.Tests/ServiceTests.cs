@@ -26,7 +26,6 @@ namespace Game.Tests
         {
             if (fromTitle)
             {
-                Play.Click("CrossClose");
                 Assert.True(Play.Click("TapToPlay"));
                 Play.Wait(1);
             }
@@ -40,7 +39,6 @@ namespace Game.Tests
         public void AdsBannerInGameInterstitialsPacedNoneAfterRemoveAd()
         {
             Play.Start();
-            Play.Click("CrossClose");
             Assert.Equal(0, Count("[Ads] banner shown"));
             PlayToResult(tutorial: true);
             Assert.Equal(1, Count("[Ads] banner shown"));
@@ -76,7 +74,7 @@ namespace Game.Tests
         [Fact]
         public void CrossPromotionInterstitialBannerAndMpGemsBanner()
         {
-            Play.Start();
+            Play.Start(keepCrossInterstitial: true);
             Assert.True(Play.Click("CrossOpen"));
             Assert.Equal(1, Count("OpenURL: market://details?id=com.mpgames."));
             Assert.True(Play.Click("CrossClose"));
@@ -104,7 +102,6 @@ namespace Game.Tests
         public void RankingShowsLeaderboardAndTheResultReportsTheRunsScore()
         {
             Play.Start();
-            Play.Click("CrossClose");
             Assert.True(Play.Click("Ranking"));
             Assert.Equal(new[] { "[Ranking] leaderboard" }, _logs.Where(l => l.StartsWith("[Ranking]")));
             PlayToResult(tutorial: true);
@@ -120,7 +117,6 @@ namespace Game.Tests
             Play.Start();
             var skins = SdbInstance<UISkinSetting>.Get().uiSkinSetDictionary;
             var bg = Play.Find<SpriteRenderer>("Bg");
-            Play.Click("CrossClose");
             Assert.True(Play.Click("TapToPlay"));
             Play.Wait(1);
             Play.PassTutorial();
@@ -138,7 +134,6 @@ namespace Game.Tests
 
             Play.Start();
             User.ballIdList.Add(3); // owned ball 3
-            Play.Click("CrossClose");
             Assert.True(Play.Click("BoomStore"));
             Play.Wait(1);
             Assert.True(Play.Click("BallCell", 4));
