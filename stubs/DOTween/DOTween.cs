@@ -166,9 +166,6 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
             => Value(null, getter, setter, endValue, duration, (a, b, p) => (int)Math.Round(a + (b - a) * p), (a, b) => a + b);
 
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-            => Vector(null, getter, setter, endValue, duration);
-
         public static int Kill(object target, bool complete = false)
         {
             int n = 0;

@@ -10,11 +10,6 @@ namespace I2.Loc
     {
         private static Dictionary<string, string> terms;
 
-        static LocalizationManager()
-        {
-            Engine.Resetters.Add(() => terms = null);
-        }
-
         // A missing term gives null.
         public static string GetTranslation(string Term)
         {

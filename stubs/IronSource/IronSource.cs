@@ -6,7 +6,7 @@ public class IronSource
 {
     public static IronSource Agent { get; } = new IronSource();
 
-    private bool availabilityPending, initialized, interstitialReady, bannerLoaded, bannerShown, paused, adaptersDebug, trackNetwork;
+    private bool availabilityPending, initialized, interstitialReady, bannerLoaded, bannerShown;
 
     static IronSource()
     {
@@ -20,7 +20,7 @@ public class IronSource
         Engine.Resetters.Add(() =>
         {
             var a = Agent;
-            a.availabilityPending = a.initialized = a.interstitialReady = a.bannerLoaded = a.bannerShown = a.paused = a.adaptersDebug = a.trackNetwork = false;
+            a.availabilityPending = a.initialized = a.interstitialReady = a.bannerLoaded = a.bannerShown = false;
         });
     }
 
@@ -31,9 +31,9 @@ public class IronSource
     }
 
     public void validateIntegration() => Debug.Log("[Ads] integration valid");
-    public void setAdaptersDebug(bool enabled) => adaptersDebug = enabled;
-    public void shouldTrackNetworkState(bool track) => trackNetwork = track;
-    public void onApplicationPause(bool pause) => paused = pause;
+    public void setAdaptersDebug(bool enabled) { }
+    public void shouldTrackNetworkState(bool track) { }
+    public void onApplicationPause(bool pause) { }
 
     public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
     {
@@ -114,11 +114,7 @@ public static class IronSourceAdUnits
 
 public class IronSourceBannerSize
 {
-    public static IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
-
-    public string Description { get; }
-
-    public IronSourceBannerSize(string description) => Description = description;
+    public static IronSourceBannerSize BANNER = new IronSourceBannerSize();
 }
 
 public enum IronSourceBannerPosition

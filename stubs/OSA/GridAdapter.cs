@@ -5,20 +5,9 @@ using UnityEngine;
 
 namespace frame8.ScrollRectItemsAdapter.Util
 {
+    // Named by the game's ILazyListSimpleDataManager; nothing builds one.
     public class LazyList<T>
     {
-        private readonly Func<int, T> creator;
-        private readonly Dictionary<int, T> made = new Dictionary<int, T>();
-
-        public LazyList(Func<int, T> creator, int count)
-        {
-            this.creator = creator;
-            Count = count;
-        }
-
-        public int Count { get; }
-
-        public T this[int index] => made.TryGetValue(index, out var v) ? v : made[index] = creator(index);
     }
 }
 

@@ -15,7 +15,6 @@ namespace UnityEngine
         internal readonly List<AnimationEvent> list = new List<AnimationEvent>();
 
         public float length { get; set; }
-        public AnimationEvent[] events => list.ToArray();
 
         public void AddEvent(AnimationEvent evt)
         {
@@ -31,15 +30,12 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string name;
         public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
     }
 
     public class Animator : Behaviour
     {
         static readonly List<Animator> all = Ticking.Register<Animator>((a, dt, udt) => a.Step(dt));
-        string state;
         AnimationClip current;
         float time;
         int nextEvent;
@@ -50,7 +46,6 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {
-            state = stateName;
             current = runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == stateName);
             time = normalizedTime * (current?.length ?? 0f);
             nextEvent = current == null ? 0 : current.list.Count(e => e.time < time);
@@ -58,8 +53,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            float len = current?.length ?? 0f;
-            return new AnimatorStateInfo { name = state, length = len, normalizedTime = len > 0f ? time / len : 0f };
+            return new AnimatorStateInfo { length = current?.length ?? 0f };
         }
 
         void Step(float dt)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // Per-frame stepping for engine components that change over time (trails, particles, audio, animators).
+    // Per-frame stepping for engine components that change over time (particles, audio, animators).
     internal static class Ticking
     {
         internal static List<T> Register<T>(Action<T, float, float> step) where T : Component
@@ -40,23 +40,10 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        static readonly List<TrailRenderer> all = Ticking.Register<TrailRenderer>((t, dt, udt) => t.Step(dt));
-        readonly List<KeyValuePair<Vector3, float>> points = new List<KeyValuePair<Vector3, float>>();
-
-        public TrailRenderer() { all.Add(this); }
-
         public float time { get; set; } = 5f;
         public Gradient colorGradient { get; set; } = new Gradient();
 
-        public void Clear() { points.Clear(); }
-
-        void Step(float dt)
-        {
-            if (!enabled) return;
-            for (int i = 0; i < points.Count; i++) points[i] = new KeyValuePair<Vector3, float>(points[i].Key, points[i].Value + dt);
-            points.RemoveAll(p => p.Value > time);
-            points.Add(new KeyValuePair<Vector3, float>(transform.position, 0f));
-        }
+        public void Clear() { }
     }
 
     public class Sprite : Object

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: loads ScriptableObjects from <path>.json, Sprites from <path>.png and AudioClips from <path>.wav|.ogg|.mp3 under Resources.Root.
+// Stand-in for UnityEngine.Resources: loads ScriptableObjects from <path>.json, Sprites from <path>.png and AudioClips from <path>.wav under Resources.Root.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -20,14 +20,13 @@ namespace UnityEngine
             string file = Path.Combine(Root, path);
             if (cache.TryGetValue((file, type), out var o) && o != null) return o;
             o = null;
-            string audio = Array.Find(new[] { ".wav", ".ogg", ".mp3" }, e => File.Exists(file + e));
             if (type.IsAssignableFrom(typeof(Sprite)) && File.Exists(file + ".png"))
             {
                 var b = File.ReadAllBytes(file + ".png");
                 o = Sprite.Create(BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(16)), BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(20)), Path.GetFileName(file));
             }
-            else if (type.IsAssignableFrom(typeof(AudioClip)) && audio != null)
-                o = new AudioClip { name = Path.GetFileName(file), length = audio == ".wav" ? WavLength(File.ReadAllBytes(file + audio)) : 1f };
+            else if (type.IsAssignableFrom(typeof(AudioClip)) && File.Exists(file + ".wav"))
+                o = new AudioClip { name = Path.GetFileName(file), length = WavLength(File.ReadAllBytes(file + ".wav")) };
             else if (typeof(ScriptableObject).IsAssignableFrom(type) && File.Exists(file + ".json"))
             {
                 var so = ScriptableObject.CreateInstance(type);

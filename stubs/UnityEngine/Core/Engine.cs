@@ -13,7 +13,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<(MonoBehaviour mb, string method, double at)> invokes = new List<(MonoBehaviour, string, double)>();
-        static readonly List<(Object obj, double at)> destroyQueue = new List<(Object, double)>();
+        static readonly List<Object> destroyQueue = new List<Object>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         // Per-frame callbacks of other stand-ins (scaled dt, unscaled dt); they survive Reset.
@@ -38,7 +38,6 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.timeD += Time.deltaTime;
             Input.down.Clear();
@@ -75,21 +74,18 @@ namespace UnityEngine
                 Try(() => t(Time.deltaTime, dt));
             ForStarted("LateUpdate");
 
-            for (var list = TakeDueDestroys(); list.Count > 0; list = TakeDueDestroys())
+            while (destroyQueue.Count > 0)
+            {
+                var list = destroyQueue.ToArray();
+                destroyQueue.Clear();
                 foreach (var o in list) DestroyNow(o);
+            }
         }
 
         static void ForStarted(string message)
         {
             foreach (var m in behaviours.ToArray())
                 if (m.onEnabled && m.started && !m.destroyed) Send(m, message);
-        }
-
-        static List<Object> TakeDueDestroys()
-        {
-            var due = destroyQueue.Where(d => d.at <= Time.timeD + 1e-5).ToList();
-            destroyQueue.RemoveAll(due.Contains);
-            return due.Select(d => d.obj).ToList();
         }
 
         public static void ApplicationPause(bool paused)
@@ -104,7 +100,7 @@ namespace UnityEngine
             roots.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); overlaps.Clear();
             Input.pressed.Clear(); Input.down.Clear();
             Time.timeD = 0;
-            Time.deltaTime = Time.unscaledDeltaTime = 0;
+            Time.deltaTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
             foreach (var r in Resetters.ToArray()) Try(r);
@@ -213,9 +209,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyLater(Object o, float t)
+        internal static void DestroyLater(Object o)
         {
-            if (o != null) destroyQueue.Add((o, Time.timeD + t));
+            if (o != null) destroyQueue.Add(o);
         }
 
         internal static void DestroyNow(Object o)

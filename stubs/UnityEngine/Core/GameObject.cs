@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool activeSelf0 = true;
         Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components) : this(name, components.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform), false)
         {
             foreach (var t in components)
@@ -29,7 +27,6 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public bool CompareTag(string t) => tag == t;
         public bool activeInHierarchy => activeSelf0 && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy);
@@ -70,15 +67,8 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault(c => !((Object)(object)c).destroyed);
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T GetComponentInParent<T>()
-        {
-            for (var t = _transform; t != null; t = t.parent)
-                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c && c != null) return c;
-            return default;
-        }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -93,8 +83,6 @@ namespace UnityEngine
             list.AddRange(go.GetComponents<T>());
             foreach (var ch in go._transform.children) Collect(ch.gameObject, list, includeInactive);
         }
-
-        public static GameObject Find(string name) => Engine.AllObjects.FirstOrDefault(g => g.activeInHierarchy && g._name == name);
 
         public void SendMessage(string methodName)
         {

@@ -21,15 +21,13 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
         public override string ToString() => $"{name} ({GetType().FullName})";
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
-        public static void Destroy(Object obj) => Engine.DestroyLater(obj, 0);
-        public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
-        public static void DestroyObject(Object obj) => Engine.DestroyLater(obj, 0);
+        public static void Destroy(Object obj) => Engine.DestroyLater(obj);
+        public static void DestroyObject(Object obj) => Engine.DestroyLater(obj);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>(false).FirstOrDefault();
@@ -38,15 +36,7 @@ namespace UnityEngine
             Engine.AllObjects.Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components)
                 .Where(c => !c.destroyed && type.IsInstanceOfType(c)).Cast<Object>().ToArray();
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, true);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var c = Instantiate(original, null, true);
-            var t = (c as GameObject)?.transform ?? (c as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return c;
-        }
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {

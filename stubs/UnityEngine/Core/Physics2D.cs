@@ -4,13 +4,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-
     public sealed class Rigidbody2D : Component
     {
-        public RigidbodyType2D bodyType;
-        public bool simulated = true;
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+        public bool isKinematic;
     }
 
     public abstract class Collider2D : Behaviour
@@ -68,8 +64,7 @@ namespace UnityEngine
                 {
                     Collider2D a = cols[i], b = cols[j];
                     Rigidbody2D ra = bodies[i], rb = bodies[j];
-                    if ((ra == null && rb == null) || ra == rb || !(a.isTrigger || b.isTrigger)) continue;
-                    if ((ra != null && !ra.simulated) || (rb != null && !rb.simulated) || !Overlap(a, b)) continue;
+                    if ((ra == null && rb == null) || ra == rb || !(a.isTrigger || b.isTrigger) || !Overlap(a, b)) continue;
                     now.Add((a, b));
                     now.Add((b, a));
                     if (!overlaps.Contains((a, b))) entered.Add((a, b));

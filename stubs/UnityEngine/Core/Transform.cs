@@ -1,11 +1,9 @@
 // Stand-in for UnityEngine's Transform (hierarchy, sibling order, local/world TRS) and RectTransform.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parent0;
         internal readonly List<Transform> children = new List<Transform>();
@@ -15,10 +13,8 @@ namespace UnityEngine
 
         internal List<Transform> Siblings => parent0 != null ? parent0.children : Engine.roots;
 
-        public Transform parent { get => parent0; set => SetParent(value); }
-        public Transform root => parent0 == null ? this : parent0.root;
+        public Transform parent => parent0;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -74,12 +70,8 @@ namespace UnityEngine
             set => localRotation = parent0 == null ? value : Quaternion.Inverse(parent0.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parent0 == null ? localScale : Vector3.Scale(parent0.lossyScale, localScale);
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 
