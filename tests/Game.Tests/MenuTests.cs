@@ -208,7 +208,7 @@ namespace Game.Tests
             Assert.Equal(SceneType.GemStore, Scene);
             Assert.Empty(Popups);
 
-            Play.Key(KeyCode.Escape); Play.Wait(1);
+            Assert.True(Play.Click("Back")); Play.Wait(1); // the store's on-screen back (iOS has no back key)
             Assert.Equal(SceneType.InGame, Scene);
             Assert.Equal(new[] { "ContinuePopup" }, Popups.Select(p => p.name));
             Assert.True(Ctl.IsPlaying);
