@@ -1,4 +1,5 @@
 // Stand-in for the IronSource ads SDK: ads load, show and close at once; rewarded videos reward; nothing is capped.
+// Only a test's own call can make the next show fail.
 using System;
 using UnityEngine;
 
@@ -6,7 +7,9 @@ public class IronSource
 {
     public static IronSource Agent { get; } = new IronSource();
 
-    private bool availabilityPending, initialized, interstitialReady, bannerLoaded, bannerShown;
+    private bool availabilityPending, initialized, interstitialReady, bannerLoaded, bannerShown, failNextShow;
+
+    public static void FailNextShowForTest() => Agent.failNextShow = true;
 
     static IronSource()
     {
@@ -20,7 +23,7 @@ public class IronSource
         Engine.Resetters.Add(() =>
         {
             var a = Agent;
-            a.availabilityPending = a.initialized = a.interstitialReady = a.bannerLoaded = a.bannerShown = false;
+            a.availabilityPending = a.initialized = a.interstitialReady = a.bannerLoaded = a.bannerShown = a.failNextShow = false;
         });
     }
 
@@ -67,6 +70,10 @@ public class IronSource
             return;
         }
         interstitialReady = false;
+        if (ShowFailed(IronSourceEvents.onInterstitialAdShowFailedEvent))
+        {
+            return;
+        }
         Debug.Log("[Ads] interstitial " + placementName);
         IronSourceEvents.onInterstitialAdClosedEvent?.Invoke();
     }
@@ -76,13 +83,25 @@ public class IronSource
 
     public void showRewardedVideo(string placementName)
     {
-        if (!initialized)
+        if (!initialized || ShowFailed(IronSourceEvents.onRewardedVideoAdShowFailedEvent))
         {
             return;
         }
         Debug.Log("[Ads] rewarded video " + placementName);
         IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement(placementName, "Reward", 1));
         IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke();
+    }
+
+    private bool ShowFailed(Action<IronSourceError> showFailedEvent)
+    {
+        if (!failNextShow)
+        {
+            return false;
+        }
+        failNextShow = false;
+        Debug.Log("[Ads] show failed");
+        showFailedEvent?.Invoke(new IronSourceError());
+        return true;
     }
 }
 
@@ -93,6 +112,7 @@ public static class IronSourceEvents
     public static Action<bool> onRewardedVideoAvailabilityChangedEvent;
     public static Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
     public static Action onBannerAdLoadedEvent;
+    public static Action<IronSourceError> onInterstitialAdShowFailedEvent, onRewardedVideoAdShowFailedEvent;
 
     static IronSourceEvents()
     {
@@ -101,6 +121,7 @@ public static class IronSourceEvents
             onInterstitialAdClosedEvent = onRewardedVideoAdClosedEvent = onBannerAdLoadedEvent = null;
             onRewardedVideoAvailabilityChangedEvent = null;
             onRewardedVideoAdRewardedEvent = null;
+            onInterstitialAdShowFailedEvent = onRewardedVideoAdShowFailedEvent = null;
         });
     }
 }
@@ -121,6 +142,10 @@ public enum IronSourceBannerPosition
 {
     TOP = 1,
     BOTTOM = 2
+}
+
+public class IronSourceError
+{
 }
 
 public class IronSourcePlacement

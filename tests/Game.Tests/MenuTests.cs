@@ -186,6 +186,12 @@ namespace Game.Tests
 
             Assert.True(Play.Click("FreeGem")); Play.Wait(1);
             Assert.Equal(560, User.gems);
+            // a video that fails to show gives nothing, and the next one still plays
+            IronSource.FailNextShowForTest();
+            Assert.True(Play.Click("FreeGem")); Play.Wait(1);
+            Assert.Equal(560, User.gems);
+            Assert.True(Play.Click("FreeGem")); Play.Wait(1);
+            Assert.Equal(570, User.gems);
         }
 
         [Fact]

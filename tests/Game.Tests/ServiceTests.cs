@@ -42,13 +42,21 @@ namespace Game.Tests
             Assert.Equal(0, Count("[Ads] banner shown"));
             PlayToResult(tutorial: true);
             Assert.Equal(1, Count("[Ads] banner shown"));
-            // plays 1 and 2 are free of interstitials, the 3rd shows one, the 4th not (interval 2)
+            // plays 1 and 2 are free of interstitials, the 3rd's fails to show and the retry goes on all the same,
+            // the 4th has none, the 5th shows one, the 6th not (interval 2)
             Assert.True(Play.Click("Retry"));
             PlayToResult(false);
             Assert.True(Play.Click("Retry"));
             PlayToResult(false);
-            Assert.Equal(0, Count("[Ads] interstitial"));
+            IronSource.FailNextShowForTest();
             Assert.True(Play.Click("Retry"));
+            Play.Wait(1);
+            Assert.True(Singleton<IngameController>.Instance.IsPlaying);
+            for (var play = 4; play <= 5; play++)
+            {
+                PlayToResult(false);
+                Assert.True(Play.Click("Retry"));
+            }
             Assert.Equal(1, Count("[Ads] interstitial"));
             PlayToResult(false);
             Assert.True(Play.Click("Home"));
@@ -64,7 +72,7 @@ namespace Game.Tests
             Play.Key(KeyCode.Escape);
             Play.Wait(1);
             _logs.Clear();
-            PlayToResult(); // 5th play: pacing says show, remove-ads says no
+            PlayToResult(); // 7th play: pacing says show, remove-ads says no
             Assert.True(Play.Click("Retry"));
             Play.Wait(1);
             Assert.Equal(0, Count("[Ads] interstitial"));

@@ -65,7 +65,9 @@ namespace FENLEVIA.Native
 
 
             IronSourceEvents.onInterstitialAdClosedEvent += InterstitialAdClosedEvent;
+            IronSourceEvents.onInterstitialAdShowFailedEvent += error => InterstitialAdClosedEvent();
             IronSourceEvents.onRewardedVideoAdClosedEvent += RewardedVideoAdClosedEvent;
+            IronSourceEvents.onRewardedVideoAdShowFailedEvent += error => RewardedVideoAdClosedEvent();
             IronSourceEvents.onRewardedVideoAvailabilityChangedEvent += RewardedVideoAvailabilityChangedEvent;
             IronSourceEvents.onRewardedVideoAdRewardedEvent += RewardedVideoAdRewardedEvent;
 
@@ -215,8 +217,8 @@ namespace FENLEVIA.Native
 
             if (isRewardVideoShown) return;
 
-            if (rewardSuccess != null) _rewardSucess = rewardSuccess;
-            if (rewardFail != null) _rewardFail = rewardFail;
+            _rewardSucess = rewardSuccess;
+            _rewardFail = rewardFail;
 
             isRewardVideoShown = true;
             isRewarded = false;
