@@ -101,6 +101,24 @@ namespace Game.Tests
             g = SpawnGem(Info(ObstacleType.HoleSpike, false, false, true, 10, 0.75f));
             Assert.InRange(g.d, 9.8f, 10.2f);
             Assert.True(g.height > 2.5f);
+
+            // two gems due (one kept from a spawn with no place), big spikes on both sides at one place: a gem
+            // that would overlap the other (at random, so a few tries) waits for the next spawn; none is lost
+            var items = Singleton<ItemManager>.Instance;
+            var none = new List<ObstacleSpawnInfo>();
+            var both = new List<ObstacleSpawnInfo> { Info(ObstacleType.BigSpike, false, false, false, 10, 0.6f), Info(ObstacleType.BigSpike, true, false, false, 10, 0.6f) };
+            var next = new List<ObstacleSpawnInfo> { Info(ObstacleType.BigSpike, false, false, false, 30, 0.6f) };
+            for (var i = 0; i < 10; i++)
+            {
+                items.ClearAllItems();
+                Singleton<IngameController>.Instance.MeterForGem = 8;
+                items.ItemSpawnProcess(none, none, null, 0, Map);
+                Singleton<IngameController>.Instance.MeterForGem = 8;
+                items.ItemSpawnProcess(both, none, both[1], 2, Map);
+                items.ItemSpawnProcess(next, none, next[0], 1, Map);
+                Assert.Equal(2, Items(ItemType.Gem).Length);
+                Assert.All(Items(ItemType.Gem), gem => Assert.Equal(Map.transform, gem.transform.parent));
+            }
         }
 
         [Fact]

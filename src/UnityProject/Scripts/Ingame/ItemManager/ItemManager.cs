@@ -395,6 +395,11 @@ namespace LineBomb.Ingame
 
                             _itemSpawnDistanceList.Add(randomLeft);
                         }
+                        else
+                        {
+                            PushItem(item);
+                            _cantSpawnList.Add(itemType);
+                        }
                         break;
                     case ItemSpawnType.Right:
                         var minMaxRight = _canLandWalkPosMinMaxListRight.GetRandom();
@@ -409,6 +414,11 @@ namespace LineBomb.Ingame
                             }
 
                             _itemSpawnDistanceList.Add(randomRight);
+                        }
+                        else
+                        {
+                            PushItem(item);
+                            _cantSpawnList.Add(itemType);
                         }
                         break;
                     case ItemSpawnType.Jump:
