@@ -149,7 +149,16 @@ namespace Game.Tests
                 got = Game.GetGems;
                 return added == 3 || added == 5 || added == 8;
             }));
-            Assert.True(Run(() => Ball.IsFeverMode));
+            // then goes for a fever item: to its side of the line when no obstacle is on the way there
+            Assert.True(Run(() =>
+            {
+                var fever = Engine.AllObjects.Select(o => o.GetComponent<ItemBase>()).FirstOrDefault(i => i != null && i.itemType == ItemType.Fever && i.gameObject.activeInHierarchy && Ahead(i) > 0 && Ahead(i) < 3);
+                var side = fever == null ? BallSide : Side(fever.transform.position, Ahead(fever) + Ball.CharacterDistance);
+                if (side != BallSide && Ball.CharacterState == CharacterState.Running &&
+                    !Singleton<ObstacleManager>.Instance.obstacleList.Any(o => Ahead(o) > -1 && Ahead(o) < Ahead(fever) + 1 && Side(o.transform.position, Ahead(o) + Ball.CharacterDistance) == side))
+                    Play.Click("Left");
+                return Ball.IsFeverMode;
+            }));
             Play.Wait(4);
             Assert.True(Ball.IsFeverMode);
             Assert.NotEqual(CharacterState.Dead, Ball.CharacterState);
@@ -170,9 +179,18 @@ namespace Game.Tests
             Play.Wait(1);
             Assert.True(Game.Score > score);
 
-            Assert.True(Run(() => Ball.CharacterState == CharacterState.Dead, 30, false));
+            // the second death comes in a jump made too late at a spike: the ball stays where it died
+            Assert.True(Run(() =>
+            {
+                if (Ball.CharacterState == CharacterState.Running && Singleton<ObstacleManager>.Instance.obstacleList.Any(o => Ahead(o) > 0 &&
+                    (o.obstacleType == ObstacleType.HoleSpike ? Ahead(o) < 1.8f : Ahead(o) < 0.6f && Side(o.transform.position, Ahead(o) + Ball.CharacterDistance) == BallSide)))
+                    Play.Click("Right");
+                return Ball.CharacterState == CharacterState.Dead;
+            }, 30, false));
+            var died = Ball.CharacterDistance;
             Assert.True(Run(() => Top != "", 3, false));
             Assert.Equal("ResultPopup", Top);
+            Assert.Equal(died, Ball.CharacterDistance);
         }
 
         [Fact]

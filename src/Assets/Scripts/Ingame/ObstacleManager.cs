@@ -281,6 +281,8 @@ namespace LineBomb.Ingame
 				var skinSet = GetSpritesByObstacleType(randKey, out var skinIdx);
 				skinWidthHalf = GetSkinWidthHalf(randKey, skinSet);
 
+				var lastPointLeftDistance = _lastPointLeftDistance;
+				var isFirstDifficulty = _isFirstDifficulty;
 				var skinWidth = GetSpawnPosByObstacle(randKey, startDistancePos, currDistancePos, skinWidthHalf, _gameSetting.obstacleGlobalSettingDictionary[randKey].additionalWidth, out var obstacleInterval);
 				_lastPointLeftDistance = skinWidth > endDistancePos ? endDistancePos - currDistancePos : 0;
 
@@ -311,7 +313,10 @@ namespace LineBomb.Ingame
 							skinSet = GetSpritesByObstacleType(randKey, out skinIdx);
 							skinWidthHalf = GetSkinWidthHalf(randKey, skinSet);
 
+							_lastPointLeftDistance = lastPointLeftDistance;
+							_isFirstDifficulty = isFirstDifficulty;
 							skinWidth = GetSpawnPosByObstacle(randKey, startDistancePos, currDistancePos, skinWidthHalf, _gameSetting.obstacleGlobalSettingDictionary[randKey].additionalWidth, out obstacleInterval);
+							_lastPointLeftDistance = 0;
 
 							if (skinWidth > endDistancePos)
 							{

@@ -356,7 +356,7 @@ public class Character : MPObject
                     }
                 }
 
-                var meter = 0f;
+                var meter = distance;
 
                 if (count != -1)
                 {
@@ -513,6 +513,7 @@ public class Character : MPObject
         {
             StopCoroutine(_jumpingRoutine);
             _jumpingRoutine = null;
+            _jumpTween.Kill();
         }
 
         SoundManager.Instance.PlayEffect(EffectSound.BallDestroy);
