@@ -87,7 +87,7 @@ namespace UI.Popup
                 return;
 
             var popup = popupStack.Pop();
-            if (_topbarPopups.Remove(popup))
+            if (_topbarPopups.Remove(popup) && _topbarPopups.Count == 0)
                 Singleton<CommonTopbar>.Instance.HideAll();
 
             popup.StopAllCoroutines();

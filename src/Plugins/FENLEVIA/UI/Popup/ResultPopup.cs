@@ -119,7 +119,8 @@ namespace UI.Popup
             
             _isShowRateApp = userData.playCount == _commonSetting.rateAppMinimalPlayCount;
 
-            Singleton<GameServiceManager>.Instance.ReportScore(RankingBoardType.bestScore, score);
+            if (GlobalValue.gameType == GameType.Normal)
+                Singleton<GameServiceManager>.Instance.ReportScore(RankingBoardType.bestScore, score);
         }
 
         public override IEnumerator ShowPopup()
