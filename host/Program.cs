@@ -34,11 +34,12 @@ public static class Program
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) continue;
             Console.WriteLine("> " + line.Trim());
+            if (words.Length < 2 && (words[0] == "click" || words[0] == "key" || words[0] == "toggle")) words = new[] { "?" };
             switch (words[0])
             {
                 case "wait": Run(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f); break;
                 case "click": Say(Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1) ? null : "no clickable button: " + words[1]); Settle(); break;
-                case "key": Engine.PressKey(Enum.Parse<KeyCode>(words[1], true)); Run(0.1f); break;
+                case "key": if (Enum.TryParse<KeyCode>(words[1], true, out var key)) Engine.PressKey(key); else Say("no key: " + words[1]); Run(0.1f); break;
                 case "toggle": Say(SetToggle(words[1], words.Length > 2 && words[2] == "on") ? null : "no toggle: " + words[1]); Run(0.1f); break;
                 case "pause": Engine.ApplicationPause(words.Length > 1 && words[1] == "on"); Run(0.1f); break;
                 case "look": Console.WriteLine(Look()); break;
