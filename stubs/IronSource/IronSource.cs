@@ -99,7 +99,6 @@ public class IronSource
             return false;
         }
         failNextShow = false;
-        Debug.Log("[Ads] show failed");
         showFailedEvent?.Invoke(new IronSourceError());
         return true;
     }

@@ -48,6 +48,7 @@ namespace Game.Tests
             PlayToResult(false);
             Assert.True(Play.Click("Retry"));
             PlayToResult(false);
+            Assert.Equal(0, Count("[Ads] interstitial"));
             IronSource.FailNextShowForTest();
             Assert.True(Play.Click("Retry"));
             Play.Wait(1);
