@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 2-7: endless run, jump and switch, items, continue, result popup, tutorial; then IngameController rules.
+    // Endless run, jump and switch, items, continue, result popup, tutorial; then IngameController rules.
     public class EndlessTests
     {
         private static IngameController Game => Singleton<IngameController>.Instance;
@@ -212,7 +212,7 @@ namespace Game.Tests
             Assert.Equal(0, User.gems);
         }
 
-        // interstitial pacing and the ranking report are ServiceTests' (jobs 15, 17)
+        // interstitial pacing and the ranking report are in ServiceTests
         [Fact]
         public void ResultShowsScoreBestGemsRetriesGoesHomeAndAsksForReviewOnTheFifthPlay()
         {

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 8-14: stage mode, pause, ball store, gem store, settings, sound, back key.
+    // Stage mode, pause, ball store, gem store, settings, sound, back key.
     public class MenuTests
     {
         private static IngameController Ctl => Singleton<IngameController>.Instance;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The rules under jobs 2-4, 8, 11: obstacle spawning, item places and fever pacing, product ids.
+    // The rules play rests on: obstacle spawning, item places and fever pacing, product ids.
     public class RuleTests
     {
         private static Map Map => Singleton<MapGenerator>.Instance.Map;

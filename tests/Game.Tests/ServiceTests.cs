@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 15-19: ads, cross promotion, ranking, colours and ball skins, saved data.
+    // Ads, cross promotion, ranking, colours and ball skins, saved data.
     public class ServiceTests
     {
         private readonly List<string> _logs = Play.CaptureLog();
