@@ -50,7 +50,6 @@ namespace BansheeGz.BGSpline.Components
 
         public Vector3 CalcPositionByDistance(float distance, bool useLocal = false) => CalcPositionAndTangentByDistance(distance, out _, useLocal);
 
-        public Vector3 CalcByDistance(float distance, out Vector3 tangent, bool useLocal = false) => CalcPositionAndTangentByDistance(distance, out tangent, useLocal);
 
         public Vector3 CalcPositionAndTangentByDistance(float distance, out Vector3 tangent, bool useLocal = false)
         {

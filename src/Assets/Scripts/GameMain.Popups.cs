@@ -68,7 +68,7 @@ namespace FENLEVIA
             var tuto = Popup<TutorialPopup>(PopupType.TutorialPopup, PopupShowType.None);
             tuto.isDimming = false;
             var tweens = new DOTweenAnimation[2];
-            for (var i = 0; i < 2; i++)
+            for (var i = 0; i < tweens.Length; i++)
             {
                 var key = i == 0 ? "Jump" : "Switch";
                 var root = Root<CanvasRootObject>("Tuto" + key, tuto.transform);

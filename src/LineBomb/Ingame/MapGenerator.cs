@@ -106,9 +106,9 @@ namespace LineBomb.Ingame
 
 		private PointRandomInfo[] AddPoints(float addCount, bool isNextMustStraight = false, bool reCalc = true)
 		{
-			float tempCounter = 0;
+			float addedPointCount = 0;
 			List<NormalPathDirection> directionList = new List<NormalPathDirection>();
-			while (tempCounter < addCount)
+			while (addedPointCount < addCount)
 			{
 				NormalPathDirection newDirection =
                     isNextMustStraight ?
@@ -121,10 +121,10 @@ namespace LineBomb.Ingame
 				{
 					case NormalPathDirection.Left:
 					case NormalPathDirection.Right:
-						tempCounter += 1;
+						addedPointCount += 1;
 						break;
 					case NormalPathDirection.Straight:
-						tempCounter += 0.5f;
+						addedPointCount += 0.5f;
 						break;
 				}
 
@@ -133,15 +133,15 @@ namespace LineBomb.Ingame
 			PointRandomInfo[] addedInfoArray = new PointRandomInfo[directionList.Count];
 			for (int i = 0; i < directionList.Count; i++)
 			{
-				NormalPathDirection randomStraight = directionList[i];
-				_map.new_AppendNewPointPattern(
-					randomStraight,
+				NormalPathDirection direction = directionList[i];
+				_map.AppendNewPointPattern(
+					direction,
 					true,
 					false
 				);
 				addedInfoArray[i] = new PointRandomInfo()
 				{
-					direction = randomStraight
+					direction = direction
 				};
 			}
 			if (reCalc)
@@ -182,24 +182,24 @@ namespace LineBomb.Ingame
 			float addPointCount,
 			bool deleteLastPattern = true)
 		{
-			float deleteRatio = 0;
+			float deletedDistance = 0;
 			if (deleteLastPattern)
-				deleteRatio = _map.DeletePointsByRatio(0.2f);
+				deletedDistance = _map.DeletePointsByRatio(0.2f);
 
 			PointRandomInfo[] addedInfoList = AddPoints(addPointCount, IsNextCurveStraight, false);
 			int addedCount = addedInfoList.Length;
 			IsNextCurveStraight = false;
 
-			_character.CharacterDistance -= deleteRatio;
+			_character.CharacterDistance -= deletedDistance;
 			if (GlobalValue.gameType == GameType.Stage)
 			{
 				List<float> spawnPosList = GlobalValue.spawnPosList;
 				for (int i = 0; i < spawnPosList.Count; i++)
 				{
-					spawnPosList[i] -= deleteRatio;
+					spawnPosList[i] -= deletedDistance;
 				}
 			}
-			_character.LastDistance -= deleteRatio;
+			_character.LastDistance -= deletedDistance;
 
 			if (deleteLastPattern)
 			{

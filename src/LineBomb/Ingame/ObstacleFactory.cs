@@ -35,8 +35,7 @@ namespace LineBomb.Ingame
 						keyObstaclePair.Value,
 						keyObstaclePair.Key.ToString(),
 						transform,
-						maxLength))	
-					;
+						maxLength));
 
 				if (keyObstaclePair.Key == ObstacleType.FlagSpike)
 				{

@@ -61,12 +61,12 @@ namespace FENLEVIA.Base
 
         public virtual void OnPressedBackKey()
         {
-            global::UI.Popup.PopupManager.Instance.PopHidePopup();
+            PopupManager.Instance.PopHidePopup();
         }
 
         public virtual void OnPressedCloseButton()
         {
-            global::UI.Popup.PopupManager.Instance.PopHidePopup();
+            PopupManager.Instance.PopHidePopup();
         }
     }
 }

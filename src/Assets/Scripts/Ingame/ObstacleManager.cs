@@ -85,7 +85,7 @@ namespace LineBomb.Ingame
 			_ignoreMinimalObstacleSpawnInfoList.Clear();
 			_currObstacleSpawnInfoList.Clear();
 			_currSmallonBigObstacleSpawnInfoList.Clear();
-			_isForceSpawnObstacleType = ObstacleType.None;
+			_forceSpawnObstacleType = ObstacleType.None;
 			
 			ObstacleSpawnState = ObstacleSpawnState.Ingame;
 			_spawnedFlag = false;
@@ -161,29 +161,29 @@ namespace LineBomb.Ingame
 				_currDifficultyObstacleCountDic[ObstacleType.FlagSpike] = 0;
 			}
 			
-			foreach (var temp in _currDifficultyObstacleCountDic)
+			foreach (var obstacleCount in _currDifficultyObstacleCountDic)
 			{
-				if (temp.Value == 0 && temp.Key != ObstacleType.FlagSpike)
+				if (obstacleCount.Value == 0 && obstacleCount.Key != ObstacleType.FlagSpike)
 				{
 					continue;
 				}
 				
-				for (var i = 0; i < temp.Value; i++)
+				for (var i = 0; i < obstacleCount.Value; i++)
 				{
-					_currDifficultyObstacleList.Add(temp.Key);
+					_currDifficultyObstacleList.Add(obstacleCount.Key);
 				}
 				
-				var skinArrayIdxArray = _skinArrayIdxArrayDic[temp.Key];
+				var skinArrayIdxArray = _skinArrayIdxArrayDic[obstacleCount.Key];
 				if (skinArrayIdxArray.Count == 0)
 				{
-					var skinArrayLength = GetSkinSet(temp.Key)[0].skinArray.Length;
+					var skinArrayLength = GetSkinSet(obstacleCount.Key)[0].skinArray.Length;
 					for (var i = 0; i < skinArrayLength; i++)
 					{
 						skinArrayIdxArray.Add(i);
 					}
 				}
 				
-				var setArray = GetSkinSet(temp.Key);
+				var setArray = GetSkinSet(obstacleCount.Key);
 				var skinSetArray = new ObstacleSkinSetArray
 				{
 					skinSetArray = new ObstacleSkinArray[setArray.Length]
@@ -204,7 +204,7 @@ namespace LineBomb.Ingame
 							setArray[skinSetIdx].skinArray[Mathf.Clamp(skinArrayIdxArray[i], 0, setArray[skinSetIdx].skinArray.Length - 1)];
 					}
 				}
-				_currDifficultySkinDic.Add(temp.Key, skinSetArray);
+				_currDifficultySkinDic.Add(obstacleCount.Key, skinSetArray);
 			}
 			
 			_isFirstObstacleInDifficulty = true;
@@ -251,14 +251,14 @@ namespace LineBomb.Ingame
 					break;
 				}
 				
-				var randKey = GetRandomObstacleType(_isForceSpawnObstacleType);
+				var randKey = GetRandomObstacleType(_forceSpawnObstacleType);
 				if (randKey == ObstacleType.None)
 				{
 					break;
 				}
 				
 				bool isAddSpike = false;
-				_isForceSpawnObstacleType = ObstacleType.None;
+				_forceSpawnObstacleType = ObstacleType.None;
 
 				switch (randKey)
 				{
@@ -276,15 +276,13 @@ namespace LineBomb.Ingame
 						break;
 				}
 
-				var skinWidthHalf = 0f;
-				
 				var skinSet = GetSpritesByObstacleType(randKey, out var skinIdx);
-				skinWidthHalf = GetSkinWidthHalf(randKey, skinSet);
+				var skinWidthHalf = GetSkinWidthHalf(randKey, skinSet);
 
 				var lastPointLeftDistance = _lastPointLeftDistance;
 				var isFirstDifficulty = _isFirstDifficulty;
-				var skinWidth = GetSpawnPosByObstacle(randKey, startDistancePos, currDistancePos, skinWidthHalf, _gameSetting.obstacleGlobalSettingDictionary[randKey].additionalWidth, out var obstacleInterval);
-				_lastPointLeftDistance = skinWidth > endDistancePos ? endDistancePos - currDistancePos : 0;
+				var spawnDistancePos = GetSpawnPosByObstacle(randKey, startDistancePos, currDistancePos, skinWidthHalf, _gameSetting.obstacleGlobalSettingDictionary[randKey].additionalWidth, out var obstacleInterval);
+				_lastPointLeftDistance = spawnDistancePos > endDistancePos ? endDistancePos - currDistancePos : 0;
 
 				if (_lastPointLeftDistance > 0)
 				{
@@ -293,7 +291,7 @@ namespace LineBomb.Ingame
 				
 				var obstacleSpawnInfo = new ObstacleSpawnInfo(GameUtil.GetBoolRandom(), IsJumpable(randKey), IsBothObstacle(randKey) || isAddSpike, randKey);
 				
-				var curPointInfo = GetCurPointInfo(skinWidth, pointRandomInfos, out var randomPointIdx);
+				var curPointInfo = GetCurPointInfo(spawnDistancePos, pointRandomInfos, out var randomPointIdx);
 				var isCurvePoint = curPointInfo.direction != NormalPathDirection.Straight;
 				
 				if (isCurvePoint)
@@ -301,7 +299,7 @@ namespace LineBomb.Ingame
 					if (randKey == ObstacleType.BigSpike || randKey == ObstacleType.SmallMovingSpike)
 					{
 						isAddSpike = false;
-						_isForceSpawnObstacleType = randKey;
+						_forceSpawnObstacleType = randKey;
 						_mapGenerator.IsNextCurveStraight = true;
 						
 						if (IsHaveObstacleTypeInCurrDifficulty(out randKey, ObstacleType.SmallSpike, ObstacleType.SmallSpike, ObstacleType.BothSmallSpike, ObstacleType.ThinSpike, ObstacleType.CircleSpike, ObstacleType.HoleSpike))
@@ -315,10 +313,10 @@ namespace LineBomb.Ingame
 
 							_lastPointLeftDistance = lastPointLeftDistance;
 							_isFirstDifficulty = isFirstDifficulty;
-							skinWidth = GetSpawnPosByObstacle(randKey, startDistancePos, currDistancePos, skinWidthHalf, _gameSetting.obstacleGlobalSettingDictionary[randKey].additionalWidth, out obstacleInterval);
+							spawnDistancePos = GetSpawnPosByObstacle(randKey, startDistancePos, currDistancePos, skinWidthHalf, _gameSetting.obstacleGlobalSettingDictionary[randKey].additionalWidth, out obstacleInterval);
 							_lastPointLeftDistance = 0;
 
-							if (skinWidth > endDistancePos)
+							if (spawnDistancePos > endDistancePos)
 							{
 								_lastPointLeftDistance = endDistancePos - currDistancePos;
 							}
@@ -326,7 +324,7 @@ namespace LineBomb.Ingame
 						else
 						{
 							Debug.Log("Can't Spawn, endDistancePos: " + endDistancePos + ", pointRandomInfos[randomPointIdx + 1].minMaxDistance.x: " + pointRandomInfos[randomPointIdx].minMaxDistance.x);
-							_isForceSpawnObstacleType = ObstacleType.None;
+							_forceSpawnObstacleType = ObstacleType.None;
 							
 							if (GlobalValue.gameType == GameType.Normal)
 							{
@@ -355,7 +353,7 @@ namespace LineBomb.Ingame
 				var skinAdditionalWidthHalf = _gameSetting.obstacleGlobalSettingDictionary[randKey].additionalWidth / 2f;
 				if (isIgnore)
 				{
-					skinWidth -= obstacleInterval;
+					spawnDistancePos -= obstacleInterval;
 					
 					var obstacleGlobalSetting = _gameSetting.obstacleGlobalSettingDictionary[randKey];
 					var minIgnoreInterval = _currDifficulty.Obstacleminimalinterval + obstacleGlobalSetting.additionalWidth / 2f;
@@ -363,7 +361,7 @@ namespace LineBomb.Ingame
 					var obstacleIgnoreMinSpawnInterval = Random.Range(minIgnoreInterval, minIgnoreInterval + additionalIgnoreInterval);
 						
 					var obstacleAllWidth = obstacleIgnoreMinSpawnInterval + skinWidthHalf * 2f + skinAdditionalWidthHalf;
-					skinWidth = skinWidth + obstacleIgnoreMinSpawnInterval;
+					spawnDistancePos = spawnDistancePos + obstacleIgnoreMinSpawnInterval;
 					if (obstacleSpawnInfo.isInverse)
 					{
 						_inverseIgnoreLastDistance += obstacleAllWidth;
@@ -396,7 +394,7 @@ namespace LineBomb.Ingame
 				
 				_ignoreMinimalObstacleSpawnInfoList.Add(obstacleSpawnInfo);
 				obstacleSpawnInfo.skinWidthHalf = skinWidthHalf;
-				obstacleSpawnInfo.spawnDistancePos = skinWidth;
+				obstacleSpawnInfo.spawnDistancePos = spawnDistancePos;
 				obstacleSpawnInfo.obstacleType = randKey;
 				_currObstacleSpawnInfoList.Add(obstacleSpawnInfo);
 				spawnedObstacleCount++;
@@ -412,11 +410,11 @@ namespace LineBomb.Ingame
 				var obstacleBase = _obstacleFactory.PopObstacle(randKey);
 				obstacleBase.InitObstacle(skinSet, skinIdx);
 				obstacleList.Add(obstacleBase);
-				map.new_AddObstacle(obstacleBase, skinWidth, obstacleSpawnInfo, randKey, skinWidthHalf + skinAdditionalWidthHalf);
+				map.AddObstacle(obstacleBase, spawnDistancePos, obstacleSpawnInfo, randKey, skinWidthHalf + skinAdditionalWidthHalf);
 
 				if (GlobalValue.gameType == GameType.Stage)
 				{
-					GlobalValue.spawnPosList.Add(skinWidth);
+					GlobalValue.spawnPosList.Add(spawnDistancePos);
 				}
 				
 				if (isAddSpike)
@@ -437,14 +435,14 @@ namespace LineBomb.Ingame
 					
 					var subSkinWidthHalf = skinSet[0].bounds.size.x / 2f;
 					
-					var rand = Random.Range(skinWidth - skinWidthHalf + subSkinWidthHalf, skinWidth + skinWidthHalf - subSkinWidthHalf);
+					var rand = Random.Range(spawnDistancePos - skinWidthHalf + subSkinWidthHalf, spawnDistancePos + skinWidthHalf - subSkinWidthHalf);
 					if (subRandKey == ObstacleType.SmallMovingSpike)
 					{
-						rand = skinWidth;
+						rand = spawnDistancePos;
 					}
 					
 					subObstacleSpawnInfo.spawnDistancePos = rand;
-					map.new_AddObstacle(subObstacleBase, rand, subObstacleSpawnInfo, subRandKey, (subSkinWidthHalf * 2f) + subAdditionalWidthHalf);
+					map.AddObstacle(subObstacleBase, rand, subObstacleSpawnInfo, subRandKey, (subSkinWidthHalf * 2f) + subAdditionalWidthHalf);
 					
 					spawnedObstacleCount++;
 					_currDifficultyObstacleCountDic[subRandKey]--;
@@ -456,12 +454,12 @@ namespace LineBomb.Ingame
 					
 					if (GlobalValue.gameType == GameType.Stage)
 					{
-						GlobalValue.spawnPosList.Add(skinWidth);
+						GlobalValue.spawnPosList.Add(spawnDistancePos);
 					}
 				}
 
 				_isPrevBigAndSmallObstacle = isAddSpike || IsBothObstacle(randKey);
-				currDistancePos = skinWidth + skinWidthHalf + skinAdditionalWidthHalf;
+				currDistancePos = spawnDistancePos + skinWidthHalf + skinAdditionalWidthHalf;
 				_prevObstacleSpawnInfo = obstacleSpawnInfo;
 
 				if (_isFirstObstacleInDifficulty)
@@ -499,8 +497,8 @@ namespace LineBomb.Ingame
 			var skinSet = GetSpritesByObstacleType(ObstacleType.FlagSpike, out var skinIdx);
 			var skinWidthHalf = GetSkinWidthHalf(ObstacleType.FlagSpike, skinSet);
 			
-			var skinWidth = GetSpawnPosByObstacle(ObstacleType.FlagSpike, startDistancePos, currDistancePos, skinWidthHalf, _gameSetting.obstacleGlobalSettingDictionary[ObstacleType.FlagSpike].additionalWidth, out var obstacleInterval);
-			_lastPointLeftDistance = skinWidth > endDistancePos ? endDistancePos - currDistancePos : 0;
+			var spawnDistancePos = GetSpawnPosByObstacle(ObstacleType.FlagSpike, startDistancePos, currDistancePos, skinWidthHalf, _gameSetting.obstacleGlobalSettingDictionary[ObstacleType.FlagSpike].additionalWidth, out _);
+			_lastPointLeftDistance = spawnDistancePos > endDistancePos ? endDistancePos - currDistancePos : 0;
 
 			if (currDistancePos > endDistancePos)
 			{
@@ -517,10 +515,10 @@ namespace LineBomb.Ingame
 			var obstacleBase = _obstacleFactory.PopObstacle(ObstacleType.FlagSpike);
 			obstacleBase.InitObstacle(skinSet, skinIdx);
 			obstacleList.Add(obstacleBase);
-			map.new_AddObstacle(obstacleBase, skinWidth, obstacleSpawnInfo, ObstacleType.FlagSpike, skinWidthHalf);
+			map.AddObstacle(obstacleBase, spawnDistancePos, obstacleSpawnInfo, ObstacleType.FlagSpike, skinWidthHalf);
 			
-			currDistancePos = skinWidth + skinWidthHalf;
-			GlobalValue.spawnPosList.Add(skinWidth);
+			currDistancePos = spawnDistancePos + skinWidthHalf;
+			GlobalValue.spawnPosList.Add(spawnDistancePos);
 			return true;
 		}
 
@@ -548,11 +546,11 @@ namespace LineBomb.Ingame
 		{
 			for (var index = 0; index < pointRandomInfos.Length; index++)
 			{
-				var temp = pointRandomInfos[index];
-				if (spawnPosDistance <= temp.minMaxDistance.y)
+				var pointInfo = pointRandomInfos[index];
+				if (spawnPosDistance <= pointInfo.minMaxDistance.y)
 				{
 					randomPointIdx = index;
-					return temp;
+					return pointInfo;
 				}
 			}
 
@@ -748,20 +746,20 @@ namespace LineBomb.Ingame
 			}
 		}
 
-		private ObstacleType _isForceSpawnObstacleType;
+		private ObstacleType _forceSpawnObstacleType;
 		private bool _isPrevBigAndSmallObstacle;
 		private bool _isFirstObstacleInDifficulty;
 		private List<ObstacleSpawnInfo> _currObstacleSpawnInfoList;
 		private List<ObstacleSpawnInfo> _currSmallonBigObstacleSpawnInfoList;
 		private int spawnedObstacleCount;
 
-		private ObstacleType GetRandomObstacleType(ObstacleType forceGetBigSpike = ObstacleType.None)
+		private ObstacleType GetRandomObstacleType(ObstacleType forceSpawnObstacleType = ObstacleType.None)
 		{
-			if (forceGetBigSpike != ObstacleType.None)
+			if (forceSpawnObstacleType != ObstacleType.None)
 			{
-				if (_currDifficultyObstacleList.Contains(forceGetBigSpike))
+				if (_currDifficultyObstacleList.Contains(forceSpawnObstacleType))
 				{
-					return forceGetBigSpike;
+					return forceSpawnObstacleType;
 				}
 			}
 
@@ -810,10 +808,10 @@ namespace LineBomb.Ingame
 			var obstacleTypeList = new List<ObstacleType>();
 			for (var index = 0; index < obstacleTypes.Length; index++)
 			{
-				var t = obstacleTypes[index];
-				if (_currDifficultyObstacleCountDic.ContainsKey(t) && _currDifficultyObstacleCountDic[t] > 0)
+				var obstacleType = obstacleTypes[index];
+				if (_currDifficultyObstacleCountDic.ContainsKey(obstacleType) && _currDifficultyObstacleCountDic[obstacleType] > 0)
 				{
-					obstacleTypeList.Add(t);
+					obstacleTypeList.Add(obstacleType);
 				}
 			}
 
@@ -848,7 +846,7 @@ namespace LineBomb.Ingame
 		private float GetSpawnPosByObstacle(ObstacleType obstacleType, float startDistancePos, float currDistancePos,
 			float skinWidthHalf, float additionalWidth, out float obstacleInterval)
 		{
-			var startPosWidth =
+			var startPos =
 				_lastPointLeftDistance > 0f ? startDistancePos - _lastPointLeftDistance : currDistancePos - _lastPointLeftDistance;
 			
 			var minObstacleInterval = _gameSetting.obstacleGlobalSettingDictionary[obstacleType].minInterval;
@@ -878,7 +876,7 @@ namespace LineBomb.Ingame
 				});
 			}
 			
-			return startPosWidth + obstacleInterval + skinWidthHalf;
+			return startPos + obstacleInterval + skinWidthHalf;
 		}
 
 		private bool IsOnlyHavingStraightObstacle()
@@ -929,7 +927,7 @@ namespace LineBomb.Ingame
 
 		public bool IsOnHole(float checkDistance)
 		{
-			var spikeWidth = _gameSetting.holeSpikeWidth / 2f;
+			var spikeWidthHalf = _gameSetting.holeSpikeWidth / 2f;
 			foreach (var obstacleBase in obstacleList)
 			{
 				if (obstacleBase.obstacleType != ObstacleType.HoleSpike)
@@ -944,7 +942,7 @@ namespace LineBomb.Ingame
 				
 				var holeSpikePos = obstacleBase.transform.position;
 				var holeSpikeDistance = _mapGenerator.Map.GetDistanceByClosetPosition(holeSpikePos);
-				if (checkDistance > holeSpikeDistance - spikeWidth * 0.9f && checkDistance < holeSpikeDistance + spikeWidth * 0.9f)
+				if (checkDistance > holeSpikeDistance - spikeWidthHalf * 0.9f && checkDistance < holeSpikeDistance + spikeWidthHalf * 0.9f)
 				{
 					return true;
 				}

@@ -18,7 +18,7 @@ namespace FENLEVIA.UI
             switch (changeType)
             {
                 case GoodsChangeType.CountUp:
-                    _countTween = DOTween.To(() => _value, x => SetValue((int)x), value, time);
+                    _countTween = DOTween.To(() => _value, x => SetValue(x), value, time);
                     break;
                 case GoodsChangeType.OncePunchScale:
                     SetValue(value);

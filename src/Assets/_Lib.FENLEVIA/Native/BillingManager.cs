@@ -128,17 +128,17 @@ namespace FENLEVIA.Native
             }
 
             if (targetArr == null) return null;
-            List<string> priceList = new List<string>();
+            List<string> productIdList = new List<string>();
 
             for (int i = 0; i < targetArr.Length; i++)
             {
                 if (targetArr[i].IndexOf(keyWord) >= 0)
                 {
-                    priceList.Add(targetArr[i]);
+                    productIdList.Add(targetArr[i]);
                 }
             }
 
-            return priceList.ToArray();
+            return productIdList.ToArray();
         }
 
         public string[] GetPriceByKeyword(ProductType productType, string keyWord)

@@ -89,12 +89,11 @@ namespace FENLEVIA.UI
 
         ChallengeModel CreateChallengeModel(int idx, ChallengingState challengingState)
         {
-			ChallengeModel model = new ChallengeModel()
+			return new ChallengeModel()
 			{
 				challengeIdx = idx,
 				challengingState = challengingState								
 			};
-            return model;
         }
     }
 }

@@ -40,11 +40,11 @@ public class BallStoreScene : Base.SceneBase
 
 	public override void OnPressedBackKey()
 	{
-		Base.ISectionBackable stack = _sectionDictionary[currSection] as Base.ISectionBackable;
+		Base.ISectionBackable backableSection = _sectionDictionary[currSection] as Base.ISectionBackable;
 
-		if (stack != null)
+		if (backableSection != null)
 		{
-			stack.OnPressedBack();
+			backableSection.OnPressedBack();
 			return;
 		}
 

@@ -108,7 +108,7 @@ namespace FENLEVIA.UI
         {
             if (GlobalValue.gameType == GameType.Normal)
             {
-                string str = (newScore).ToString();
+                string str = newScore.ToString();
                 _scoreText.text = str;
                 _scoreTextShadow.text = str;
                 if (_userInfo.bestScore == 0 || _isShowedHighScore)
@@ -122,7 +122,7 @@ namespace FENLEVIA.UI
             }
             else
             {
-                string str = (newScore).ToString() + " / " + GlobalValue.currChallengeMaxObstacleCount;
+                string str = newScore.ToString() + " / " + GlobalValue.currChallengeMaxObstacleCount;
 
                 _scoreText.text = str;
                 _scoreTextShadow.text = str;

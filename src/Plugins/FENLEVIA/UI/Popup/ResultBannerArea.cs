@@ -55,20 +55,20 @@ namespace UI.Popup
                 _currTypeIdx = 0;
             }
             
-            var tt = _currShowBannerTypes[_currTypeIdx];
+            var showType = _currShowBannerTypes[_currTypeIdx];
             _currShowBannerTypes.Clear();
-            _currShowBannerTypes.Add(tt);
+            _currShowBannerTypes.Add(showType);
             _currTypeIdx++;
 
-            var tempHeight = 0f;
+            var totalHeight = 0f;
             foreach (var r in _currShowBannerTypes)
             {
                 _resultbannerDic[r].InitReusltBanner();
-                tempHeight = tempHeight + _resultbannerDic[r].GetHeight();
+                totalHeight = totalHeight + _resultbannerDic[r].GetHeight();
             }
 
             
-            return tempHeight;
+            return totalHeight;
         }
 
         public void ShowResultBannerArea(Action<bool> EndShowResultBanner)

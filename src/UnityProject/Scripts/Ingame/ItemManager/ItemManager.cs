@@ -190,18 +190,18 @@ namespace LineBomb.Ingame
             var skipRight = false;
             for (int i = 0; i < obstacleSpawnInfoList.Count; i++)
             {
-                var item = obstacleSpawnInfoList[i];
-                var distance = 0f;
-                var distance2 = 0f;
+                var spawnInfo = obstacleSpawnInfoList[i];
+                var leftDistance = 0f;
+                var rightDistance = 0f;
 
-                if (!item.isInverse || item.isBoth)
+                if (!spawnInfo.isInverse || spawnInfo.isBoth)
                 {
                     if (_lastObstacleSpawnInfoLeft != null)
                     {
-                        distance = GetBetweenDistance(item, _lastObstacleSpawnInfoLeft);
+                        leftDistance = GetBetweenDistance(spawnInfo, _lastObstacleSpawnInfoLeft);
                     }
 
-                    if (distance > 3f)
+                    if (leftDistance > 3f)
                     {
                         if (skipLeft)
                         {
@@ -209,26 +209,26 @@ namespace LineBomb.Ingame
                         }
                         else
                         {
-                            _canLandWalkPosMinMaxListLeft.Add(new ObstacleItemSpawnInfo(item, GetMinMaxDistance(_lastObstacleSpawnInfoLeft, item)));
+                            _canLandWalkPosMinMaxListLeft.Add(new ObstacleItemSpawnInfo(spawnInfo, GetMinMaxDistance(_lastObstacleSpawnInfoLeft, spawnInfo)));
                         }
                     }
-                    else if (distance < 2.5f && distance > 0f)
+                    else if (leftDistance < 2.5f && leftDistance > 0f)
                     {
                         skipLeft = true;
                         skipRight = false;
                     }
 
-                    _lastObstacleSpawnInfoLeft = item;
+                    _lastObstacleSpawnInfoLeft = spawnInfo;
                 }
 
-                if (item.isInverse || item.isBoth)
+                if (spawnInfo.isInverse || spawnInfo.isBoth)
                 {
                     if (_lastObstacleSpawnInfoRight != null)
                     {
-                        distance2 = GetBetweenDistance(item, _lastObstacleSpawnInfoRight);
+                        rightDistance = GetBetweenDistance(spawnInfo, _lastObstacleSpawnInfoRight);
                     }
 
-                    if (distance2 > 3f)
+                    if (rightDistance > 3f)
                     {
                         if (skipRight)
                         {
@@ -236,42 +236,42 @@ namespace LineBomb.Ingame
                         }
                         else
                         {
-                            _canLandWalkPosMinMaxListRight.Add(new ObstacleItemSpawnInfo(item, GetMinMaxDistance(_lastObstacleSpawnInfoRight, item)));
+                            _canLandWalkPosMinMaxListRight.Add(new ObstacleItemSpawnInfo(spawnInfo, GetMinMaxDistance(_lastObstacleSpawnInfoRight, spawnInfo)));
                         }
                     }
-                    else if (distance2 < 2.5f && distance2 > 0f)
+                    else if (rightDistance < 2.5f && rightDistance > 0f)
                     {
                         skipRight = true;
                         skipLeft = false;
                     }
 
-                    _lastObstacleSpawnInfoRight = item;
+                    _lastObstacleSpawnInfoRight = spawnInfo;
                 }
 
-                if (!item.isJumpable && !item.isBoth)
+                if (!spawnInfo.isJumpable && !spawnInfo.isBoth)
                 {
-                    if (!item.isInverse)
+                    if (!spawnInfo.isInverse)
                     {
-                        _canLandWalkPosMinMaxListRight.Add(new ObstacleItemSpawnInfo(item, new Vector2(
-                            item.spawnDistancePos - 1f,
-                            item.spawnDistancePos + 1f)));
+                        _canLandWalkPosMinMaxListRight.Add(new ObstacleItemSpawnInfo(spawnInfo, new Vector2(
+                            spawnInfo.spawnDistancePos - 1f,
+                            spawnInfo.spawnDistancePos + 1f)));
                     }
                     else
                     {
-                        _canLandWalkPosMinMaxListLeft.Add(new ObstacleItemSpawnInfo(item, new Vector2(
-                            item.spawnDistancePos - 1f,
-                            item.spawnDistancePos + 1f)));
+                        _canLandWalkPosMinMaxListLeft.Add(new ObstacleItemSpawnInfo(spawnInfo, new Vector2(
+                            spawnInfo.spawnDistancePos - 1f,
+                            spawnInfo.spawnDistancePos + 1f)));
                     }
                 }
 
-                if (!item.isBoth && item.isJumpable)
+                if (!spawnInfo.isBoth && spawnInfo.isJumpable)
                 {
                     if (i == 0 || i == obstacleSpawnInfoList.Count - 1)
                     {
                         continue;
                     }
 
-                    var currInverse = item.isInverse;
+                    var currInverse = spawnInfo.isInverse;
 
                     var prevObstacle = obstacleSpawnInfoList[i - 1];
                     var nextObstacle = obstacleSpawnInfoList[i + 1];
@@ -295,7 +295,7 @@ namespace LineBomb.Ingame
                         {
                             if (nextNextObstacle != null)
                             {
-                                if (nextNextObstacle.spawnDistancePos - item.spawnDistancePos < 2.5f && nextNextObstacle.isInverse == currInverse)
+                                if (nextNextObstacle.spawnDistancePos - spawnInfo.spawnDistancePos < 2.5f && nextNextObstacle.isInverse == currInverse)
                                 {
                                     continue;
                                 }
@@ -303,35 +303,35 @@ namespace LineBomb.Ingame
 
                             if (prevPrevObstacle != null)
                             {
-                                if (item.spawnDistancePos - prevPrevObstacle.spawnDistancePos < 2.5f && prevPrevObstacle.isInverse == currInverse)
+                                if (spawnInfo.spawnDistancePos - prevPrevObstacle.spawnDistancePos < 2.5f && prevPrevObstacle.isInverse == currInverse)
                                 {
                                     continue;
                                 }
                             }
 
-                            if (item.spawnDistancePos - prevObstacle.spawnDistancePos > 2.5f &&
-                                nextObstacle.spawnDistancePos - item.spawnDistancePos > 2.5f)
+                            if (spawnInfo.spawnDistancePos - prevObstacle.spawnDistancePos > 2.5f &&
+                                nextObstacle.spawnDistancePos - spawnInfo.spawnDistancePos > 2.5f)
                             {
-                                _canLandJumpPosList.Add(new ObstacleItemSpawnInfo(item, new Vector2(item.spawnDistancePos, item.spawnDistancePos)));
+                                _canLandJumpPosList.Add(new ObstacleItemSpawnInfo(spawnInfo, new Vector2(spawnInfo.spawnDistancePos, spawnInfo.spawnDistancePos)));
                             }
                         }
                     }
                 }
 
-                if (item.obstacleType == ObstacleType.HoleSpike || item.obstacleType == ObstacleType.BothSmallSpike)
+                if (spawnInfo.obstacleType == ObstacleType.HoleSpike || spawnInfo.obstacleType == ObstacleType.BothSmallSpike)
                 {
-                    if (!prevObstacleSpawnInfo.isJumpable && item.obstacleType != ObstacleType.HoleSpike && item.obstacleType != ObstacleType.BothSmallSpike)
+                    if (!prevObstacleSpawnInfo.isJumpable && spawnInfo.obstacleType != ObstacleType.HoleSpike && spawnInfo.obstacleType != ObstacleType.BothSmallSpike)
                     {
-                        item.isInverse = !prevObstacleSpawnInfo.isInverse;
+                        spawnInfo.isInverse = !prevObstacleSpawnInfo.isInverse;
                     }
 
-                    _canLandJumpPosList.Add(new ObstacleItemSpawnInfo(item, new Vector2(item.spawnDistancePos, item.spawnDistancePos)));
+                    _canLandJumpPosList.Add(new ObstacleItemSpawnInfo(spawnInfo, new Vector2(spawnInfo.spawnDistancePos, spawnInfo.spawnDistancePos)));
                 }
             }
 
-            foreach (var item in smallonBigObstacleSpawnInfoList)
+            foreach (var spawnInfo in smallonBigObstacleSpawnInfoList)
             {
-                _canLandJumpPosList.Add(new ObstacleItemSpawnInfo(item, new Vector2(item.spawnDistancePos, item.spawnDistancePos)));
+                _canLandJumpPosList.Add(new ObstacleItemSpawnInfo(spawnInfo, new Vector2(spawnInfo.spawnDistancePos, spawnInfo.spawnDistancePos)));
             }
 
             var canSpawnList = GetCanSpawnItemFindAllTypes(spawnedObstacleCount);

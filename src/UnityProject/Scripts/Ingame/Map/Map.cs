@@ -70,7 +70,7 @@ public class Map : MPObject
     private Character _character;
     private int _currDirIdx;
     
-    public void new_AppendNewPointPattern(NormalPathDirection direction, bool isSpawn, bool isCalc = true)
+    public void AppendNewPointPattern(NormalPathDirection direction, bool isSpawn, bool isCalc = true)
     {
         if (!isSpawn)
         {
@@ -80,29 +80,29 @@ public class Map : MPObject
         var lastPos = _pointList.GetLast().PositionWorld;
 
         //현재 방향값 설정
-        var exLastPos = _currDirIdx;
+        var prevDirIdx = _currDirIdx;
         SetCurrIdx(direction);
 
         //시작점의 제어점을 방향에 맞춰 설정
         var con1 = dirCon1[_currDirIdx];
         var con2 = dirCon2[_currDirIdx];
 
-        var gap = new Vector3(dirCon2[_currDirIdx].x - dirCon1[exLastPos].x,
-            dirCon2[_currDirIdx].y - dirCon1[exLastPos].y);
+        var gap = new Vector3(dirCon2[_currDirIdx].x - dirCon1[prevDirIdx].x,
+            dirCon2[_currDirIdx].y - dirCon1[prevDirIdx].y);
 
         switch (direction)
         {
             case NormalPathDirection.Left:
             case NormalPathDirection.Right:
-                var gr = Mathf.Abs(gap.x) > Mathf.Abs(gap.y);
-                var f = Random.Range(1.3f, 1.8f);
-                if (gr)
+                var isHorizontalGap = Mathf.Abs(gap.x) > Mathf.Abs(gap.y);
+                var stretch = Random.Range(1.3f, 1.8f);
+                if (isHorizontalGap)
                 {
-                    gap.x *= f;
+                    gap.x *= stretch;
                 }
                 else
                 {
-                    gap.y *= f;
+                    gap.y *= stretch;
                 }
                 break;
             case NormalPathDirection.Straight:
@@ -180,7 +180,7 @@ public class Map : MPObject
         base.Init();
     }
 
-    public void new_AddObstacle(ObstacleBase obstacle, float spawnDistance, ObstacleSpawnInfo spawnInfo, ObstacleType obstacleType, float totalWidth)
+    public void AddObstacle(ObstacleBase obstacle, float spawnDistance, ObstacleSpawnInfo spawnInfo, ObstacleType obstacleType, float totalWidth)
     {
         var objTransform = obstacle.transform;
 
@@ -252,10 +252,10 @@ public class Map : MPObject
     
     public float DeletePointsByRatio(float deleteRatio)
     {
-        var curves = _bgCurve.Points;
+        var points = _bgCurve.Points;
 
         var deletePointCount = 0;
-        foreach (BGCurvePointI p in curves)
+        foreach (BGCurvePointI p in points)
         {
             if (GetRatioByClosetPosition(p.PositionWorld) > deleteRatio)
             {
@@ -320,9 +320,7 @@ public class Map : MPObject
     {
         BgMath.CalcPositionAndTangentByDistance(distance, out var direction, false);
 
-        var origin = Quaternion.AngleAxis(isGravityRight ? -90 : 90, Vector3.forward) * direction;
-
-        return origin;
+        return Quaternion.AngleAxis(isGravityRight ? -90 : 90, Vector3.forward) * direction;
     }
     
     public Vector3 GetMapPositionByDistance(float distance)

@@ -49,7 +49,7 @@ namespace FENLEVIA.UI
             // 가지고 있는 것을 받아옵니다.
             var haveList = userInfo.ballIdList;
             int usingBallIdx = userInfo.ballUsingId;
-            int successCellIdx = 0;
+            int usingCellIdx = 0;
             if (usingBallIdx == -1)
                 usingBallIdx = 0;
 
@@ -68,14 +68,14 @@ namespace FENLEVIA.UI
                 if (usingBallIdx == itemIdx)
                     isUsing = true;
                 if (isUsing)
-                    successCellIdx = i;
+                    usingCellIdx = i;
 
                 this.Data[i] = CreateNewBoomSkinModel(itemIdx, _commonSetting.skinSprites[itemIdx], isUsing, isHaving);
             }
 
             // 현재 스킨이 잘 보이는 스크롤 위치로 가 준다.
-            int successCellLine = successCellIdx / 3;
-            contentTrs.anchoredPosition = new Vector2(0, 340 * Mathf.Clamp(successCellLine - 1, 0, ((_commonSetting.skinSprites.Length + 1) / 3) - 4));
+            int usingCellLine = usingCellIdx / 3;
+            contentTrs.anchoredPosition = new Vector2(0, 340 * Mathf.Clamp(usingCellLine - 1, 0, ((_commonSetting.skinSprites.Length + 1) / 3) - 4));
             Refresh();
         }
 
@@ -129,7 +129,7 @@ namespace FENLEVIA.UI
 
         private BallSkinModel CreateNewBoomSkinModel(int itemIdx, Sprite sprite, bool isUsing, bool isHaving)
         {
-            var model = new BallSkinModel()
+            return new BallSkinModel()
             {
                 skinButtonType = BallSkinButtonType.Skin,
                 skinIdx = itemIdx,
@@ -137,8 +137,6 @@ namespace FENLEVIA.UI
                 isUsing = isUsing,
                 isHaving = isHaving
             };
-
-            return model;
         }
     }
 }

@@ -443,7 +443,7 @@ public class Character : MPObject
         var jumpingTime = _jumpDistance / _constantSpeed * 0.85f;
         var bgMath = MapGenerator.Instance.Map.BgMath;
         Vector3 halfTangent;
-        var halfPos = bgMath.CalcByDistance(halfDistance, out halfTangent); // t : tangent
+        var halfPos = bgMath.CalcPositionAndTangentByDistance(halfDistance, out halfTangent); // t : tangent
         var halfPosDir = MapGenerator.Instance.Map.GetGravityDirection(halfDistance, !_isGravityRight);
         halfPos += _jumpPower * halfPosDir;
 
@@ -451,8 +451,8 @@ public class Character : MPObject
         Vector3 rotVector3;
         var endPos = bgMath.CalcPositionAndTangentByDistance(endDistance, out rotVector3);
         var obstacleSlope = GameUtil.ContAngle(Vector3.up, rotVector3);
-        var rotAngle = new Vector3(0f, 0f, rotVector3.x >= 0f ? 90 - obstacleSlope : 90 + obstacleSlope);
-        transform.rotation = Quaternion.Euler(rotAngle);
+        var rotVector = new Vector3(0f, 0f, rotVector3.x >= 0f ? 90 - obstacleSlope : 90 + obstacleSlope);
+        transform.rotation = Quaternion.Euler(rotVector);
         var obstacleUpVec = transform.up * (!_isGravityRight ? -1f : 1f);
         endPos += obstacleUpVec * 0.95f;
         transform.localRotation = Quaternion.identity;
@@ -527,8 +527,8 @@ public class Character : MPObject
                 var rotAngle = GameUtil.ContAngle(Vector3.up, rotVector3);
                 var rotVector = new Vector3(0f, 0f, rotVector3.x >= 0f ? 90 - rotAngle : 90 + rotAngle);
                 transform.rotation = Quaternion.Euler(rotVector);
-                var rotationZ = transform.up * (!_isGravityRight ? 1f : -1f);
-                transform.DOMove(rotationZ * 6f, 0.4f).SetRelative().SetEase(Ease.Linear).OnComplete(() =>
+                var fallDir = transform.up * (!_isGravityRight ? 1f : -1f);
+                transform.DOMove(fallDir * 6f, 0.4f).SetRelative().SetEase(Ease.Linear).OnComplete(() =>
                 {
                     EffectManager.Instance.FireParticle(EffectType.CharacterExplodeParticle, transform.position);
                     IsVisible = false;
