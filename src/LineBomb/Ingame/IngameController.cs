@@ -383,7 +383,7 @@ namespace LineBomb.Ingame
 			ObstacleManager.Instance.BlowUpObstales(MapGenerator.Instance.Map, CurrCharacter.CharacterDistance, 30, false);
 		}
 
-		public void OnGameEnded(Vector2 clearStageParticle = default(Vector2))
+		public void OnGameEnded(Vector2 clearStageParticlePos = default(Vector2))
 		{
 			IsPlaying = false;
 
@@ -402,7 +402,7 @@ namespace LineBomb.Ingame
 					OnEndFeverMode(false);
 					ObstacleFactory.Instance.FlagObstacle.PlayShakeAnimation();
 					
-					EffectManager.Instance.FireParticle(EffectType.ClearStageParticle, clearStageParticle);
+					EffectManager.Instance.FireParticle(EffectType.ClearStageParticle, clearStageParticlePos);
 				}
 			}
 
